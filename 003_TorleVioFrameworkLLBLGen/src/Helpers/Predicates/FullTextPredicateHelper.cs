@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using SD.LLBLGen.Pro.ORMSupportClasses;
+using TorleVio.Framework.Support.Strings;
+using TorleVio.Framework.Controls.Web.GenericFilterControl;
+
+namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
+{
+    public class FullTextPredicateHelper
+    {
+        /// <summary>
+        /// Returns null, not an empty expression, when the search value is exactly empty; a null
+        /// value is not treated as empty.
+        /// </summary>
+        public static IPredicateExpression BuildFullTextPredicate(string fullTextSearchValue, IList<StringParameterMap> mappingCollection, IList<IEntityFieldCore> columnsToFilter)
+        {
+            if (fullTextSearchValue == string.Empty)
+            {
+                //No full text search value entered.
+                return null;
+            }
+
+            PredicateExpression subExpresion = new PredicateExpression();
+            string strippedValue = string.Empty;
+
+            //Any fields that end with * will be built and included in the predicate for searching.
+            StringParametersHelper.BuildPredicatesForParametersFromSearchText(
+                fullTextSearchValue, subExpresion, ref  strippedValue, mappingCollection);
+
+            // When only parameter tokens were given, the result holds just those predicates with
+            // no full-text search.
+            if (strippedValue != string.Empty)
+            {
+                //There is an actual full text search value in the search field          
+                subExpresion.AddWithAnd(GenerateFullTextPredicate(strippedValue, columnsToFilter));
+            }
+
+            return subExpresion;
+        }
+
+        /// <summary>
+        /// Shortcut that takes the parameter maps and searched columns from the full-text object.
+        /// </summary>
+        public static IPredicateExpression BuildFullTextPredicate(string fullTextSearchValue,
+            IFullTextObject typedView)
+        {
+            return BuildFullTextPredicate(fullTextSearchValue, typedView.Perameters, typedView.FullTextFieldsToIncludeInAutoQuery);
+        }
+
+        internal static IPredicateExpression GenerateFullTextPredicate(string searchText, IList<IEntityFieldCore> columnsToFilter)
+        {
+            // TrimEnd with an empty array trims whitespace; a trailing * is appended only when
+            // nothing was trimmed and the text does not already end in *.
+            int origLen = searchText.Length;
+            searchText = searchText.TrimEnd(new char[] { });
+            // Example: "foo bar" becomes "foo bar*", so only the last word is searched as a
+            // prefix; "foo bar " stays without a wildcard.
+            if (origLen == searchText.Length && Substring.Right(searchText, 1) != "*")
+                searchText += "*";
+
+            PredicateExpression wherePred = new PredicateExpression();
+            // Each space-separated word becomes its own Contains predicate, and all are ANDed, so
+            // every word must match.
+            var searchArgs = searchText.Split(new string[] { " " }, System.StringSplitOptions.RemoveEmptyEntries);
+
+
+            for (int i = 0; i <= searchArgs.Length - 1; i++)
+            {
+                string searchSyntax = null;
+                if (searchArgs[i].Contains("*"))
+                {
+                    // Words with * are quoted, as the full-text syntax needs for prefix terms;
+                    // e.g. bar* becomes "bar*".
+                    searchSyntax = string.Format("\"{0}\"", searchArgs[i]);
+                }
+                else
+                {
+                    searchSyntax = searchArgs[i];
+                }
+                wherePred.AddWithAnd(new FieldFullTextSearchPredicate(columnsToFilter.ToArray(), FullTextSearchOperator.Contains, searchSyntax));
+            }
+            return wherePred;
+        }
+    }
+}

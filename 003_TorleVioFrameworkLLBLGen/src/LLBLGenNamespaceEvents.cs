@@ -1,0 +1,26 @@
+using System;
+using SD.LLBLGen.Pro.ORMSupportClasses;
+
+namespace TorleVio.Framework.LLBLGen
+{
+    public delegate void DataErrorInfoChangedEventHandler(Object sender, DataErrorInfoChangedEventArgs e);
+
+    /// <summary>
+    /// The handler returns an EventHandler instead of void, so callers of this delegate receive a
+    /// value back.
+    /// </summary>
+    public delegate EventHandler EntityFetchedEventHandler(object sender, FetchedEntityEventArgs e);
+
+    public delegate IEntityCollection2 FetchEntitiesDelegate(IDataAccessAdapter adapter, IEntityCollection2 collectionToFetch, IPrefetchPath2 prefetch, ISortExpression sort);
+    public delegate IEntity2 FetchEntityDelegate(IDataAccessAdapter adapter, IEntity2 entityToFetch, IPrefetchPath2 prefetch);
+
+    /// <summary>
+    /// itemCount is passed by reference so the fetch can report the total row count along with one
+    /// page of results.
+    /// </summary>
+    public delegate object FetchObjectDelegate(IDataAccessAdapter adapter, IRelationPredicateBucket bucket, SortExpression sort, int pageNumber, int pageSize, ref int itemCount);
+    /// <summary>
+    /// Full-text variant; it sorts by field name and filters by a raw filter string.
+    /// </summary>
+    public delegate object FetchObjectFullTextDelegate (IDataAccessAdapter adapter, string fieldNameToSortBy, SortOperator sortOperator, int pagenumber, int pagesize, string filterString, ref int itemCount);
+}
