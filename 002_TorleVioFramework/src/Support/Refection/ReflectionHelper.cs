@@ -87,12 +87,11 @@ namespace TorleVio.Framework.Support.Refection {
             // Fields are checked before properties, so a field shadows a property of the same
             // name.
             if (HasField(myType, PropertyFieldName)) {
-                // GetFieldInfo(object) is not reached here; this Type overload passes the Type
-                // itself as the target object.
-                return GetFieldValue(myType, PropertyFieldName);
+                // This Type overload reads static members.
+                return GetSharedFieldValue(myType, PropertyFieldName);
             }
             else if (HasProperty(myType, PropertyFieldName)) {
-                return GetPropertyValue(myType, PropertyFieldName);
+                return GetSharedPropertyValue(myType, PropertyFieldName);
             } else {
                 throw new Exception(string.Format("Class Type {0} does not have a Shared property or field named {1}", myType.Name, PropertyFieldName));
             }
@@ -112,11 +111,11 @@ namespace TorleVio.Framework.Support.Refection {
             // The same field-first order as GetMemberValue applies to writes.
             if (HasField(myType, PropertyFieldName)) {
                 //first look for a field of the same name
-                SetFieldValue(myType, PropertyFieldName, PropertyFieldValue);
+                SetSharedFieldValue(myType, PropertyFieldName, PropertyFieldValue);
             }
             else if (HasProperty(myType, PropertyFieldName)) {
                 //second, look for a property of the same name
-                SetPropertyValue(myType, PropertyFieldName, PropertyFieldValue);
+                SetSharedPropertyValue(myType, PropertyFieldName, PropertyFieldValue);
             } else {
                 throw new Exception(string.Format("Class Type {0} does not have a Shared property or field named {1}", myType.Name, PropertyFieldName));
             }
@@ -191,9 +190,8 @@ namespace TorleVio.Framework.Support.Refection {
         }
 
         public static MethodInfo GetMethodInfo(Type myType, string MethodName) {
-            // The (Type[])null cast selects the Type[] overload; a null type array makes the
-            // GetMethod call throw, and the catch turns that into null.
-            return GetMethodInfo(myType, MethodName, (Type[])null);
+            // No parameters: an empty type array, which matches only parameterless methods.
+            return GetMethodInfo(myType, MethodName, (object[])null);
         }
 
         public static MethodInfo GetMethodInfo(Type myType, string MethodName, object[] Parameters) {
@@ -448,10 +446,9 @@ namespace TorleVio.Framework.Support.Refection {
             }
             IList<PropertyInfo> myProperties = GetProperties(myObject);
             foreach (PropertyInfo myProperty in myProperties) {
-                // Both the read and write checks must pass, and no single MethodAccessPermissions
-                // value satisfies both, so no property is ever added.
-                if(isMethodReadable(myMethodAccess) & myProperty.CanRead
-                    & isMethodWritable(myMethodAccess) & myProperty.CanWrite) {
+                // The property must allow each access that myMethodAccess asks for.
+                if((!isMethodReadable(myMethodAccess) | myProperty.CanRead)
+                    & (!isMethodWritable(myMethodAccess) | myProperty.CanWrite)) {
                     myValue = GetPropertyValue(myObject, myProperty.Name);
                     myDict.Add(myProperty.Name, myValue);
                 }
