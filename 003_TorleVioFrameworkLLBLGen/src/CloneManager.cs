@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorleVio.Framework.Linq;
-using TorleVio.Framework.Collections;
 using TorleVio.Framework.Support;
 using TorleVio.Framework.Support.Sync;
 

@@ -1,5 +1,4 @@
 using SD.LLBLGen.Pro.ORMSupportClasses;
-using System.Data.SqlClient;
 
 namespace TorleVio.Framework.LLBLGen
 {

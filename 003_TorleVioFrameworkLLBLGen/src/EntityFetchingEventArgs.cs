@@ -24,16 +24,16 @@ namespace TorleVio.Framework.LLBLGen
         /// <summary>
         /// Sets the same values as the four-argument overload, with no adapter.
         /// </summary>
-        public void FetchedEntityEventArgs(IEntityCore entityToFetch, IPrefetchPathCore prefetch, IRelationPredicateBucket bucket)
+        public EntityFetchingEventArgs(IEntityCore entityToFetch, IPrefetchPathCore prefetch, IRelationPredicateBucket bucket)
+            : this(null, entityToFetch, prefetch, bucket)
         {
-            FetchedEntityEventArgs(null, entityToFetch, prefetch, bucket);
         }
 
         /// <summary>
-        /// AdapterToUse and EntityToFetch can only be set through this method; the prefetch path
-        /// and filter also have public setters.
+        /// AdapterToUse and EntityToFetch can only be set through this constructor; the prefetch
+        /// path and filter also have public setters.
         /// </summary>
-        public void FetchedEntityEventArgs(IDataAccessAdapter adapterToUse,IEntityCore entityToFetch, IPrefetchPathCore prefetch, IRelationPredicateBucket bucket)
+        public EntityFetchingEventArgs(IDataAccessAdapter adapterToUse,IEntityCore entityToFetch, IPrefetchPathCore prefetch, IRelationPredicateBucket bucket)
         {
             AdapterToUse = adapterToUse;
             EntityToFetch = entityToFetch;

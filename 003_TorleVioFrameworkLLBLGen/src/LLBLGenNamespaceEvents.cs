@@ -6,10 +6,9 @@ namespace TorleVio.Framework.LLBLGen
     public delegate void DataErrorInfoChangedEventHandler(Object sender, DataErrorInfoChangedEventArgs e);
 
     /// <summary>
-    /// The handler returns an EventHandler instead of void, so callers of this delegate receive a
-    /// value back.
+    /// Handles the event raised after an entity is fetched.
     /// </summary>
-    public delegate EventHandler EntityFetchedEventHandler(object sender, FetchedEntityEventArgs e);
+    public delegate void EntityFetchedEventHandler(object sender, FetchedEntityEventArgs e);
 
     public delegate IEntityCollection2 FetchEntitiesDelegate(IDataAccessAdapter adapter, IEntityCollection2 collectionToFetch, IPrefetchPath2 prefetch, ISortExpression sort);
     public delegate IEntity2 FetchEntityDelegate(IDataAccessAdapter adapter, IEntity2 entityToFetch, IPrefetchPath2 prefetch);

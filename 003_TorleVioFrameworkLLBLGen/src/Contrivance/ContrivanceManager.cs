@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
-using TorleVio.Framework.Utilities;
 using TorleVio.Framework.LLBLGen.DataAccess;
 using TorleVio.Framework.LLBLGen.Helpers;
 using System.Data;
 using TorleVio.Framework.LLBLGen.DataAccess.Functions;
-using TorleVio.Framework.LLBLGen.Exceptions;
 
 namespace TorleVio.Framework.LLBLGen.Contrivance
 {

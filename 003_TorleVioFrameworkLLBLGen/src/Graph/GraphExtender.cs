@@ -2,7 +2,6 @@ using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using TorleVio.Framework.LLBLGen.Contrivance;
 using TorleVio.Framework.LLBLGen.Helpers;
-using TorleVio.Framework.LLBLGen.Wrappers;
 using System;
 
 namespace TorleVio.Framework.LLBLGen.Graph

@@ -44,7 +44,7 @@ namespace TorleVio.Framework.LLBLGen.Graph
         /// </summary>
         private static void AddDeletesToWork(ISilentEntityGraph myGraph, IUnitOfWorkContainer myWork)
         {
-            IList<IEntityCore> entitiesToDelete = ListAdapter<IEntityCore>.Convert(myGraph.GetEntitiesToDelete());
+            IList<IEntityCore> entitiesToDelete = ListAdapter<IEntityCore>.Convert((IList)myGraph.GetEntitiesToDelete());
 
             DeleteCommitOrder Resolver = new DeleteCommitOrder();
             Resolver.AddDeletesToWork(myWork, entitiesToDelete);

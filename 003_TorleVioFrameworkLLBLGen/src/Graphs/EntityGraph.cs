@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using TorleVio.Framework.Caching;
-using TorleVio.Framework.LLBLGen.Caching;
 using TorleVio.Framework.LLBLGen.Graph;
 
 namespace TorleVio.Framework.LLBLGen.Graphs

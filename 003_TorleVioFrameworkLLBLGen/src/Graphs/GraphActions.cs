@@ -6,18 +6,6 @@ using TorleVio.Framework.LLBLGen.Graph;
 namespace TorleVio.Framework.LLBLGen.Graphs
 {
     /// <summary>
-    /// 
-    /// Describes an action that was performed on a graph.
-    /// 
-    /// Note these are VERY strongly tied to the functionality of the Merge function of the GraphMerger.
-    /// 
-    /// </summary>
-    public interface IEntityGraphAction
-    {
-        IGraphManagedEntity AppliesToEntity { get; }
-    }
-
-    /// <summary>
     /// Describes a Relation change.
     /// </summary>
     public abstract class GraphActionRelationChangedArgsBase : EventArgs, IEntityGraphAction

@@ -8,6 +8,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         PreventConflictsNoSiblings,
         PreventConflictsNoEditingParents,
         AllowConflictsLastWriteWins,
-        AllowConflictsFirstWriteWins
+        AllowConflictsFirstWriteWins,
+        RejectChangesIfServerVersionHasChangedFirstWriteWins
     }
 }

@@ -351,7 +351,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             {
 
                 // AnyMatch is a looser match than the ClonedObjectID match used for the root.
-                myRevisedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInCollection(myRevisedCollection, myOriginalEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
+                myRevisedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myRevisedCollection, myOriginalEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
 
                 if (myRevisedEntity == null)
                 {

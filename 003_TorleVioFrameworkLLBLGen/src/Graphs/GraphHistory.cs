@@ -6,11 +6,6 @@ using TorleVio.Framework.LLBLGen.Validators;
 
 namespace TorleVio.Framework.LLBLGen.Graphs
 {
-    public delegate void GraphHistoryActionChangedHandler(object sender, GraphHistoryActionChangedArgs e);
-    public delegate void GraphHistoryVersionChangedHandler(object sender, GraphHistoryVersionChangedArgs e);
-
-    public delegate void GraphHistoryRolledBackChangedHandler(object sender, GraphHistoryRolledBackChangedArgs e);
-
     /// <summary>
     /// Records graph actions into the current version; CreateRestorePoint closes that version and
     /// opens an empty one.

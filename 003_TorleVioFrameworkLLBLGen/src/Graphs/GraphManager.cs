@@ -1,12 +1,8 @@
 using System;
 using SD.LLBLGen.Pro.ORMSupportClasses;
-using TorleVio.Framework.Support.Extensions;
 using TorleVio.Framework.LLBLGen.Containers;
 using TorleVio.Framework.Caching;
 using TorleVio.Framework.LLBLGen.Graph;
-using TorleVio.Framework.LLBLGen.Graph.Savepoint;
-using TorleVio.Framework.DataAccess.Concurrency;
-using TorleVio.Framework.Collections;
 using TorleVio.Framework.Support.Collections;
 
 namespace TorleVio.Framework.LLBLGen.Graphs

@@ -311,7 +311,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
         private void MergeDelete(GraphActionDeleteChangeArgs myDifference)
         {
-            IGraphManagedEntity RealEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInCollection(myOriginalGraph.GetAllEntitiesInGraph(), (IEntityCore)myDifference.Entity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
+            IGraphManagedEntity RealEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myOriginalGraph.GetAllEntitiesInGraph(), (IEntityCore)myDifference.Entity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
 
             //If the "Real" Entity doesn't exist in the Original Graph, that means you are deleting something new, in which case you don't have to do anything but mark it for delete.
             IGraphManagedEntity Entity = RealEntity;

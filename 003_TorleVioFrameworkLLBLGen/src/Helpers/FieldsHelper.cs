@@ -81,10 +81,10 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             Type fieldsType = LLBLGenCommon.GetHelperFieldsType(myCallerType);
 
             Type entityType = LLBLGenCommon.GetEntityType(fieldsType);
-            IList<FieldInfo> fields = ReflectionHelper.GetFields(fieldsType);
+            IList<System.Reflection.FieldInfo> fields = ReflectionHelper.GetFields(fieldsType);
 
             EntityProperty entityProperty;
-            foreach (FieldInfo field in fields)
+            foreach (System.Reflection.FieldInfo field in fields)
             {
                 entityProperty = LLBLGenCommon.CreateEntityProperty(entityType, field.Name);
                 // Only null statics are assigned, so repeated calls do not replace existing

@@ -1,6 +1,4 @@
-using utility = System.Data.SqlClient;
 using TorleVio.Framework.LLBLGen.Helpers;
-using TorleVio.Framework.Utilities.Support;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 
 namespace TorleVio.Framework.LLBLGen.Helpers

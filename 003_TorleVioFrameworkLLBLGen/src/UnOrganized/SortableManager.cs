@@ -1,5 +1,4 @@
 using System;
-using TorleVio.Framework.LLBLGen.Collections;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using TorleVio.Framework.LLBLGen.Containers;
 
@@ -42,7 +41,7 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
         }
         protected virtual TEntity GetEntityByIndex(int myIndex)
         {
-            return EntityView[myIndex];
+            return EntityView.Item(myIndex);
         }
         protected virtual void OnEntityMoved(TEntity myEntity)
         {

@@ -2,7 +2,6 @@ using System;
 
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using TorleVio.Framework;
-using TorleVio.Framework.Localization;
 
 namespace TorleVio.Framework.LLBLGen.Validators
 {

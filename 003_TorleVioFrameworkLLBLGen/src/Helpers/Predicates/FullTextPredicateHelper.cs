@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using TorleVio.Framework.Support.Strings;
-using TorleVio.Framework.Controls.Web.GenericFilterControl;
 
 namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
 {
