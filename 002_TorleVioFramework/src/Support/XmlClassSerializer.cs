@@ -118,8 +118,8 @@ namespace TorleVio.Framework.Support {
             try {
                 XmlDocument doc = manager.Serialize(config);
                 string xml = doc.OuterXml;
-                // false means overwrite; an existing file is truncated.
-                using (StreamWriter sw = new StreamWriter(file,false)) {
+                // false means overwrite; an existing file is truncated. UTF-16, as the declaration says.
+                using (StreamWriter sw = new StreamWriter(file,false,System.Text.Encoding.Unicode)) {
                     sw.Write(xml.Trim());
                     sw.Flush();
                     sw.Close();

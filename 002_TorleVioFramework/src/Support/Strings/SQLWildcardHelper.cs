@@ -19,7 +19,7 @@ namespace TorleVio.Framework.Support.Strings {
             if (value == string.Empty) 
                 return;
 
-            // A value of only whitespace becomes empty here and still goes on, ending as "%%".
+            // A value of only whitespace becomes empty here and still goes on, ending as "%".
             value = value.Trim();
             string first = "";
             string last="";

@@ -31,7 +31,7 @@ namespace TorleVio.Framework.Support.Sync
 
         /// <summary>
         /// Adds a line for each public, non-indexed instance property that both sides share by
-        /// name; a side without a setter is read-only.
+        /// name; a side without a public setter is read-only.
         /// </summary>
         public void AutoAddMappings()
         {
@@ -42,7 +42,7 @@ namespace TorleVio.Framework.Support.Sync
                     continue;
                 PropertyInfo rightProperty = rightType.GetProperty(leftProperty.Name, BindingFlags.Public | BindingFlags.Instance);
                 if (rightProperty != null && rightProperty.GetIndexParameters().Length == 0)
-                    Mappings.Add(new MappingComparisonLine(leftProperty.Name, !leftProperty.CanWrite, rightProperty.Name, !rightProperty.CanWrite));
+                    Mappings.Add(new MappingComparisonLine(leftProperty.Name, leftProperty.GetSetMethod() == null, rightProperty.Name, rightProperty.GetSetMethod() == null));
             }
         }
 
