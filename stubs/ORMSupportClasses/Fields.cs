@@ -1,0 +1,195 @@
+// Stand-in for the ORM runtime, written from this code's callers (not the product's source).
+// Fields: one EntityField2 per entity field holding its current and database (original) value with
+// the IsChanged / IsNull flags, the EntityFields2 set of them, and the FieldInfo metadata they share.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace SD.LLBLGen.Pro.ORMSupportClasses
+{
+	/// <summary>Metadata of one entity field.</summary>
+	public partial interface IFieldInfo
+	{
+		string Name { get; }
+		string ContainingObjectName { get; }
+		Type DataType { get; }
+		bool IsPrimaryKey { get; }
+		bool IsForeignKey { get; }
+		bool IsReadOnly { get; }
+		bool IsNullable { get; }
+		int FieldIndex { get; }
+		int MaxLength { get; }
+		byte Scale { get; }
+		byte Precision { get; }
+	}
+
+	[Serializable]
+	public partial class FieldInfo : IFieldInfo
+	{
+		// A Type does not serialize; its name does, and is read back on first use.
+		[NonSerialized]
+		private Type _dataType;
+		private string _dataTypeName;
+
+		public FieldInfo(string fieldName, string containingObjectName, Type dataType, bool isPrimaryKey, bool isForeignKey, bool isReadOnly, bool isNullable, int fieldIndex, int maxLength, byte scale, byte precision)
+		{
+			Name = fieldName;
+			ContainingObjectName = containingObjectName;
+			_dataType = dataType;
+			_dataTypeName = dataType.AssemblyQualifiedName;
+			IsPrimaryKey = isPrimaryKey;
+			IsForeignKey = isForeignKey;
+			IsReadOnly = isReadOnly;
+			IsNullable = isNullable;
+			FieldIndex = fieldIndex;
+			MaxLength = maxLength;
+			Scale = scale;
+			Precision = precision;
+		}
+
+		public string Name { get; private set; }
+		public string ContainingObjectName { get; private set; }
+		public Type DataType { get { return _dataType ?? (_dataType = Type.GetType(_dataTypeName)); } }
+		public bool IsPrimaryKey { get; private set; }
+		public bool IsForeignKey { get; private set; }
+		public bool IsReadOnly { get; private set; }
+		public bool IsNullable { get; private set; }
+		public int FieldIndex { get; private set; }
+		public int MaxLength { get; private set; }
+		public byte Scale { get; private set; }
+		public byte Precision { get; private set; }
+	}
+
+	/// <summary>A field of either template.</summary>
+	public partial interface IEntityFieldCore
+	{
+		string Name { get; }
+		string ContainingObjectName { get; }
+		int FieldIndex { get; }
+		Type DataType { get; }
+		bool IsPrimaryKey { get; }
+		bool IsForeignKey { get; }
+		/// <summary>Setting it marks the field changed.</summary>
+		object CurrentValue { get; set; }
+		/// <summary>The value as read from the database.</summary>
+		object DbValue { get; }
+		bool IsChanged { get; set; }
+		/// <summary>Whether the database value is null.</summary>
+		bool IsNull { get; set; }
+		/// <summary>Writes both values as loaded, leaving IsChanged alone.</summary>
+		void ForcedCurrentValueWrite(object value, object dbValue);
+	}
+
+	/// <summary>A field of the adapter template.</summary>
+	public partial interface IEntityField2 : IEntityFieldCore
+	{
+	}
+
+	[Serializable]
+	public partial class EntityField2 : IEntityField2
+	{
+		private IFieldInfo _fieldInfo;
+		private object _currentValue;
+		private object _dbValue;
+		private bool _isChanged;
+		// A field nobody has read from the database holds no database value.
+		private bool _isNull = true;
+
+		public EntityField2(IFieldInfo fieldInfo)
+		{
+			_fieldInfo = fieldInfo;
+		}
+
+		public IFieldInfo FieldInfo { get { return _fieldInfo; } }
+		public string Name { get { return _fieldInfo.Name; } }
+		public string ContainingObjectName { get { return _fieldInfo.ContainingObjectName; } }
+		public int FieldIndex { get { return _fieldInfo.FieldIndex; } }
+		public Type DataType { get { return _fieldInfo.DataType; } }
+		public bool IsPrimaryKey { get { return _fieldInfo.IsPrimaryKey; } }
+		public bool IsForeignKey { get { return _fieldInfo.IsForeignKey; } }
+
+		public object CurrentValue
+		{
+			get { return _currentValue; }
+			set
+			{
+				_currentValue = value;
+				_isChanged = true;
+			}
+		}
+
+		public object DbValue { get { return _dbValue; } }
+
+		public bool IsChanged
+		{
+			get { return _isChanged; }
+			set { _isChanged = value; }
+		}
+
+		public bool IsNull
+		{
+			get { return _isNull; }
+			set { _isNull = value; }
+		}
+
+		public void ForcedCurrentValueWrite(object value, object dbValue)
+		{
+			_currentValue = value;
+			_dbValue = dbValue;
+			_isNull = (dbValue == null);
+		}
+	}
+
+	/// <summary>The field set of an adapter-template entity or a resultset.</summary>
+	public partial interface IEntityFields2 : IEnumerable
+	{
+		IEntityField2 this[int index] { get; set; }
+		int Count { get; }
+		bool IsDirty { get; set; }
+		EntityState State { get; set; }
+	}
+
+	[Serializable]
+	public partial class EntityFields2 : IEntityFields2
+	{
+		private IEntityField2[] _fields;
+		[NonSerialized]
+		private IInheritanceInfoProvider _inheritanceInfoProvider;
+		private Dictionary<string, int> _entityFieldStartIndexesPerEntity;
+		private bool _isDirty;
+		private EntityState _state = EntityState.New;
+
+		/// <summary>An empty set of amountFields slots, filled through the indexer.</summary>
+		public EntityFields2(int amountFields, IInheritanceInfoProvider inheritanceInfoProviderToUse, Dictionary<string, int> entityFieldStartIndexesPerEntity)
+		{
+			_fields = new IEntityField2[amountFields];
+			_inheritanceInfoProvider = inheritanceInfoProviderToUse;
+			_entityFieldStartIndexesPerEntity = entityFieldStartIndexesPerEntity;
+		}
+
+		public IEntityField2 this[int index]
+		{
+			get { return _fields[index]; }
+			set { _fields[index] = value; }
+		}
+
+		public int Count { get { return _fields.Length; } }
+
+		public bool IsDirty
+		{
+			get { return _isDirty; }
+			set { _isDirty = value; }
+		}
+
+		public EntityState State
+		{
+			get { return _state; }
+			set { _state = value; }
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return _fields.GetEnumerator();
+		}
+	}
+}
