@@ -40,10 +40,14 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
 	/// <summary>Base of the generated adapter-template collections.</summary>
 	[Serializable]
-	public abstract partial class EntityCollectionBase2<TEntity> : CollectionCore<TEntity>, IEntityCollection2, ISerializable
+	public abstract partial class EntityCollectionBase2<TEntity> : CollectionCore<TEntity>, IEntityCollection2, ISerializable, IDeserializationCallback
 		where TEntity : EntityBase2, IEntity2
 	{
 		private IEntityFactory2 _entityFactoryToUse;
+		// The items read by the deserialization constructor; the formatter may fill the array only
+		// after that constructor ran, so they are added once deserialization is done.
+		[NonSerialized]
+		private TEntity[] _deserializedItems;
 
 		protected EntityCollectionBase2(IEntityFactory2 entityFactoryToUse)
 		{
@@ -65,9 +69,18 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		protected EntityCollectionBase2(SerializationInfo info, StreamingContext context)
 		{
 			_entityFactoryToUse = (IEntityFactory2)info.GetValue("_entityFactoryToUse", typeof(object));
-			foreach(TEntity entity in (TEntity[])info.GetValue("_items", typeof(TEntity[])))
+			_deserializedItems = (TEntity[])info.GetValue("_items", typeof(TEntity[]));
+		}
+
+		void IDeserializationCallback.OnDeserialization(object sender)
+		{
+			if(_deserializedItems != null)
 			{
-				Add(entity);
+				foreach(TEntity entity in _deserializedItems)
+				{
+					Add(entity);
+				}
+				_deserializedItems = null;
 			}
 		}
 
