@@ -35,7 +35,11 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 				}
 			}
 			base.InsertItem(index, item);
+			OnEntityAdded(item);
 		}
+
+		/// <summary>Seam for the collection events: another part of this class may implement it.</summary>
+		partial void OnEntityAdded(TEntity entity);
 	}
 
 	/// <summary>Base of the generated adapter-template collections.</summary>
