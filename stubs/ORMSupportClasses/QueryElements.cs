@@ -1,7 +1,9 @@
 // Stand-in for the ORM runtime, written from this code's callers (not the product's source).
 // Query elements: predicates, join hints, derived tables, the element creator interfaces and base,
 // and the adapter, context and function mapping types that queries are handed.
+// (Predicates themselves: Predicates.cs; their evaluation: PredicateEvaluation.cs.)
 using System;
+using System.Collections.ObjectModel;
 
 namespace SD.LLBLGen.Pro.ORMSupportClasses
 {
@@ -10,6 +12,15 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	public partial interface IPredicateExpression : IPredicate
+	{
+	}
+
+	/// <summary>The fields a query groups its rows by.</summary>
+	public partial interface IGroupByCollection
+	{
+	}
+
+	public partial class GroupByCollection : Collection<IEntityFieldCore>, IGroupByCollection
 	{
 	}
 
