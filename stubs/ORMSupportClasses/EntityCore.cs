@@ -20,8 +20,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	/// <summary>An entity of the adapter template.</summary>
 	public partial interface IEntity2 : IEntityCore
 	{
-		IEntityFields2 Fields { get; }
-		List<IEntityField2> PrimaryKeyFields { get; }
+		new IEntityFields2 Fields { get; }
 		IEntityFactory2 GetEntityFactory();
 	}
 
@@ -91,11 +90,11 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		public virtual int LLBLGenProEntityTypeValue { get { return 0; } }
 
 		/// <summary>The fields flagged as primary key, in field order.</summary>
-		public virtual List<IEntityField2> PrimaryKeyFields
+		public virtual List<IEntityFieldCore> PrimaryKeyFields
 		{
 			get
 			{
-				List<IEntityField2> toReturn = new List<IEntityField2>();
+				List<IEntityFieldCore> toReturn = new List<IEntityFieldCore>();
 				foreach(IEntityField2 entityField in _fields)
 				{
 					if(entityField.IsPrimaryKey)
@@ -228,8 +227,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			{
 				return false;
 			}
-			List<IEntityField2> pk = PrimaryKeyFields;
-			List<IEntityField2> otherPk = other.PrimaryKeyFields;
+			List<IEntityFieldCore> pk = PrimaryKeyFields;
+			List<IEntityFieldCore> otherPk = other.PrimaryKeyFields;
 			if(pk.Count == 0 || pk.Count != otherPk.Count)
 			{
 				return false;
@@ -252,7 +251,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			}
 			HashCode hash = new HashCode();
 			hash.Add(GetType());
-			foreach(IEntityField2 field in PrimaryKeyFields)
+			foreach(IEntityFieldCore field in PrimaryKeyFields)
 			{
 				hash.Add(field.CurrentValue);
 			}

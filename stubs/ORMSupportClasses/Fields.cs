@@ -61,14 +61,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	/// <summary>A field of either template.</summary>
-	public partial interface IEntityFieldCore
+	public partial interface IEntityFieldCore : IFieldInfo
 	{
-		string Name { get; }
-		string ContainingObjectName { get; }
-		int FieldIndex { get; }
-		Type DataType { get; }
-		bool IsPrimaryKey { get; }
-		bool IsForeignKey { get; }
 		/// <summary>Setting it marks the field changed.</summary>
 		object CurrentValue { get; set; }
 		/// <summary>The value as read from the database.</summary>
@@ -141,12 +135,9 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	/// <summary>The field set of an adapter-template entity or a resultset.</summary>
-	public partial interface IEntityFields2 : IEnumerable
+	public partial interface IEntityFields2 : IEntityFieldsCore
 	{
-		IEntityField2 this[int index] { get; set; }
-		int Count { get; }
-		bool IsDirty { get; set; }
-		EntityState State { get; set; }
+		new IEntityField2 this[int index] { get; set; }
 	}
 
 	[Serializable]
@@ -187,9 +178,14 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			set { _state = value; }
 		}
 
-		public IEnumerator GetEnumerator()
+		public IEnumerator<IEntityFieldCore> GetEnumerator()
 		{
-			return _fields.GetEnumerator();
+			return ((IEnumerable<IEntityFieldCore>)_fields).GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 	}
 }

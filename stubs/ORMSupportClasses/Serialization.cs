@@ -1,6 +1,6 @@
 // Stand-in for the ORM runtime, written from this code's callers (not the product's source).
 // Serialization of entities: EntityBase2's ISerializable round trip keeps the field values and
-// flags, Fields.State, IsNew and IsDirty (event handlers are not written). SerializationHelper
+// flags, Fields.State, IsNew, IsDirty and the ObjectID (event handlers are not written). SerializationHelper
 // chooses the form: Fast writes the values alone and rebuilds the fields from the entity's factory;
 // otherwise the fields object is written whole and FixupDeserialization rebinds it to the shared
 // field metadata.
@@ -22,6 +22,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		protected EntityBase2(SerializationInfo info, StreamingContext context)
 		{
 			_entityName = info.GetString("_entityName");
+			_objectID = (Guid)info.GetValue("_objectID", typeof(Guid));
 			_isNew = info.GetBoolean("_isNew");
 			if((SerializationOptimization)info.GetInt32("_optimization") == SerializationOptimization.Fast)
 			{
@@ -60,6 +61,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		{
 			SerializationOptimization optimization = SerializationHelper.Optimization;
 			info.AddValue("_entityName", _entityName);
+			info.AddValue("_objectID", _objectID);
 			info.AddValue("_isNew", _isNew);
 			info.AddValue("_isDirty", _fields.IsDirty);
 			info.AddValue("_state", (int)_fields.State);
