@@ -187,15 +187,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		/// <summary>The current value of the entity's field with the same name; null for DBNull.</summary>
 		internal static object ValueOf(IEntityCore entity, IEntityFieldCore field)
 		{
-			// TEMP until IEntityCore.GetFieldByName is there
-			IEntityFieldCore held = null;
-			foreach(IEntityFieldCore candidate in ((IEntity2)entity).Fields)
-			{
-				if(candidate.Name == field.Name)
-				{
-					held = candidate;
-				}
-			}
+			IEntityFieldCore held = entity.GetFieldByName(field.Name);
 			if(held == null)
 			{
 				throw new InvalidOperationException(String.Format("Entity {0} has no field {1}.", entity.LLBLGenProEntityName, field.Name));

@@ -113,6 +113,11 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		private object _value;
 		private string _objectAlias;
 
+		public FieldCompareValuePredicate(IEntityField field, ComparisonOperator comparisonOperator, object value)
+			: this(field, null, comparisonOperator, value, null, false)
+		{
+		}
+
 		public FieldCompareValuePredicate(IEntityField2 field, IFieldPersistenceInfo persistenceInfo, ComparisonOperator comparisonOperator, object value)
 			: this(field, persistenceInfo, comparisonOperator, value, null, false)
 		{
@@ -300,6 +305,19 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	/// <summary>field == value and field != value build predicates, not bools.</summary>
+	public partial class EntityField
+	{
+		public static FieldCompareValuePredicate operator ==(EntityField field, object value)
+		{
+			return new FieldCompareValuePredicate(field, ComparisonOperator.Equal, value);
+		}
+
+		public static FieldCompareValuePredicate operator !=(EntityField field, object value)
+		{
+			return new FieldCompareValuePredicate(field, ComparisonOperator.NotEqual, value);
+		}
+	}
+
 	public partial class EntityField2
 	{
 		public static FieldCompareValuePredicate operator ==(EntityField2 field, object value)

@@ -21,6 +21,12 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		private IEntityFieldCore _field;
 		private SortOperator _sortOperator;
 
+		public SortClause(IEntityField field, SortOperator sortOperator)
+		{
+			_field = field;
+			_sortOperator = sortOperator;
+		}
+
 		public SortClause(IEntityField2 field, IFieldPersistenceInfo persistenceInfo, SortOperator sortOperator)
 		{
 			_field = field;
