@@ -169,6 +169,10 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			{
 				PerformDesyncSetupFKFieldChange(fieldIndex);
 			}
+			if(field.IsForeignKey)
+			{
+				DesyncRelatedEntities(field);
+			}
 			OnPropertyChanged(field.Name);
 			return true;
 		}
@@ -198,17 +202,9 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		protected virtual bool CheckOneWayRelations(string propertyName) { return true; }
 		#endregion
 
-		#region Relation members: an entity without relations answers with empty results
-		public virtual void SetRelatedEntityProperty(string propertyName, IEntity2 entity) { }
-		public virtual void SetRelatedEntity(IEntity2 relatedEntity, string fieldName) { }
-		public virtual void UnsetRelatedEntity(IEntity2 relatedEntity, string fieldName, bool signalRelatedEntityManyToOne) { }
-		public virtual RelationCollection GetRelationsForFieldOfType(string fieldName) { return new RelationCollection(); }
-		public virtual List<IEntity2> GetDependingRelatedEntities() { return new List<IEntity2>(); }
-		public virtual List<IEntity2> GetDependentRelatedEntities() { return new List<IEntity2>(); }
-		public virtual List<IEntityCollection2> GetMemberEntityCollections() { return new List<IEntityCollection2>(); }
+		/// <summary>The entity's relations; an entity without relations has none. The other relation
+		/// members are in EntityRelatedData.cs.</summary>
 		public virtual List<IEntityRelation> GetAllRelations() { return new List<IEntityRelation>(); }
-		public virtual Dictionary<string, object> GetRelatedData() { return new Dictionary<string, object>(); }
-		#endregion
 
 		/// <summary>Equal when the same instance, or, once neither is new, the same entity type with the
 		/// same primary key values.</summary>

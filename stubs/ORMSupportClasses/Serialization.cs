@@ -55,6 +55,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 				CreateMemberEntityCollectionsQueue(collectionsQueue, new Queue<bool>());
 			}
 			GetFromMemberEntityCollectionsQueue(collectionsQueue);
+			ReadRelatedDataFromInfo(info);
 		}
 
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -98,6 +99,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 				memberCollections = collectionsQueue.ToArray();
 			}
 			info.AddValue("_memberCollections", memberCollections, typeof(IEntityCollection2[]));
+			AddRelatedDataToInfo(info);
 		}
 
 		/// <summary>Replaces the deserialized fields by a new set built on the provider's shared field
