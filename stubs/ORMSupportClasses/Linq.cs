@@ -40,9 +40,8 @@ namespace SD.LLBLGen.Pro.LinqSupportClasses
 
 		public IDataAccessAdapter AdapterToUse { get { return _adapter; } }
 
-		/// <summary>Seam for the adapter's entity store: the database stand-in implements this partial
-		/// method to hand over the entities of TEntity that _adapter holds. Left unimplemented, the
-		/// adapter holds none.</summary>
+		/// <summary>Seam for the adapter's entity store: LinqAdapter.cs implements this partial method
+		/// to hand over copies of the stored entities of TEntity.</summary>
 		partial void GetEntitiesFromAdapter(ref IEnumerable<TEntity> entities);
 
 		// Read anew on each enumeration, so a query sees the store as it is when it runs.

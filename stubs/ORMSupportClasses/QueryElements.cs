@@ -72,8 +72,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		protected abstract IEntityFactoryCore GetFactoryImpl(Type typeOfEntity);
 	}
 
-	/// <summary>The adapter queries run through. Its entity store comes with the database stand-in;
-	/// until then an adapter holds no entities (see DataSource2).</summary>
+	/// <summary>The adapter queries run through; its entities are those of the in-memory store
+	/// (Adapter.cs, read by DataSource2 in LinqAdapter.cs).</summary>
 	public partial interface IDataAccessAdapter
 	{
 	}

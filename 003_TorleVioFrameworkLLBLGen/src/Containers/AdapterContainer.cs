@@ -61,7 +61,7 @@ namespace TorleVio.Framework.LLBLGen.Containers
         }
 
         /// <summary>
-        /// Opens the connection first; in self-servicing mode nothing is fetched here.
+        /// Opens the connection first; in self-servicing mode the entity refetches itself.
         /// </summary>
         public void FetchEntity(IEntityCore entity, IPrefetchPathCore prefetch)
         {
@@ -69,6 +69,7 @@ namespace TorleVio.Framework.LLBLGen.Containers
 
             if (_mode == LLBLGenCommon.DataAccessType.SelfServicing)
             {
+                LLBLGenCommon.RefetchEntity((IEntity)entity);
             }
             else
             {

@@ -125,7 +125,8 @@ namespace TorleVio.Framework.LLBLGen.Containers
         }
 
         /// <summary>
-        /// Only self-servicing supports this call. The adapter kind always throws.
+        /// The adapter kind queues a direct delete of the collection's entity type over a bucket of
+        /// the filter and relations.
         /// </summary>
         public virtual void AddDeleteMultiCall(IEntityCollectionCore collection, IPredicate filter, IRelationCollection relations)
         {
@@ -135,7 +136,9 @@ namespace TorleVio.Framework.LLBLGen.Containers
             }
             else
             {
-                throw new NotImplementedException();
+                RelationPredicateBucket bucket = new RelationPredicateBucket(filter);
+                foreach (IEntityRelation relation in relations ?? new RelationCollection()) bucket.Relations.Add(relation);
+                this.UnitOfWork2.AddDeleteEntitiesDirectlyCall(LLBLGenCommon.CreateEntity(collection).GetType(), bucket);
             }
         }
         public virtual void AddDeleteMultiCall(IEntityCollectionCore collection, IPredicate filter)

@@ -192,7 +192,7 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             pageNumber = 0;
             intPageSize = 0;
 
-            FetchDynamicList(fieldsCollection, DataTableToFill, bucket, sortClauses, maxNumberOfItemsToReturn, allowDuplicates, groupByClause, pageNumber, intPageSize, adapter);
+            FetchDynamicList(fieldsCollection, DataTableToFill, bucket, sortClauses, maxNumberOfItemsToReturn, allowDuplicates, groupByClause, intPageSize, pageNumber, adapter);
         }
 
         /// <summary>
