@@ -2086,7 +2086,7 @@ namespace TorleVio.Framework.LLBLGen
         }
         public static PredicateExpression getLeftJoinWHEREClause<TEntity>(TEntity myLeftJoinEntity, PredicateExpression myLeftJoinFilters) where TEntity : IEntityCore
         {
-            EntityField pkEntityField = (EntityField)myLeftJoinEntity.PrimaryKeyFields[0];
+            IEntityFieldCore pkEntityField = myLeftJoinEntity.PrimaryKeyFields[0];
             return getLeftJoinWHEREClause(pkEntityField, myLeftJoinFilters);
         }
         /// <summary>
@@ -2094,14 +2094,14 @@ namespace TorleVio.Framework.LLBLGen
         /// filters hold. This keeps the join from turning into an inner join. The result is (f IS
         /// NULL) OR (f IS NOT NULL AND filters).
         /// </summary>
-        public static PredicateExpression getLeftJoinWHEREClause(EntityField myLeftJoinNULLField, PredicateExpression myLeftJoinFilters)
+        public static PredicateExpression getLeftJoinWHEREClause(IEntityFieldCore myLeftJoinNULLField, PredicateExpression myLeftJoinFilters)
         {
 
             PredicateExpression ExpectNULL = new PredicateExpression();
-            ExpectNULL.Add((IPredicate)(myLeftJoinNULLField == (object)System.DBNull.Value));
+            ExpectNULL.Add(GetCompareValuePredicate(myLeftJoinNULLField, ComparisonOperator.Equal, System.DBNull.Value));
 
             PredicateExpression ExpectDataFilteredConditionally = new PredicateExpression();
-            ExpectDataFilteredConditionally.Add((IPredicate)(myLeftJoinNULLField != (object)System.DBNull.Value));
+            ExpectDataFilteredConditionally.Add(GetCompareValuePredicate(myLeftJoinNULLField, ComparisonOperator.NotEqual, System.DBNull.Value));
             ExpectDataFilteredConditionally.AddWithAnd(myLeftJoinFilters);
 
             ExpectNULL.AddWithOr(ExpectDataFilteredConditionally);

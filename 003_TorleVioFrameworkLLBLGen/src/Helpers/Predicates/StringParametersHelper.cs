@@ -24,22 +24,19 @@ namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
         }
         public static Boolean DoesStringMatchParameter(String parameterRawText, String parameterName)
         {
-            // Case-insensitive. The name must be directly followed by =, > or < and then a digit,
-            // so "[X=5]" matches "x". The name goes into the pattern unescaped.
-            return Regex.IsMatch(parameterRawText.ToLower() , String.Format("{0}(\\=|\\>|\\<)[0-9]", parameterName.ToLower()));
+            // Case-insensitive. The name must directly follow "[" and be followed by =, >, < or <>
+            // and then a digit, so "[X=5]" matches "x". The name goes into the pattern unescaped.
+            return Regex.IsMatch(parameterRawText.ToLower() , String.Format("\\[{0}(\\=|\\>|\\<|\\<\\>)[0-9]", parameterName.ToLower()));
 
         }
         public static Object ExtractParameterValue(String parameterRawText)
         {
-            // Only the first single digit is read. For example, "[x=12]" gives 1, and "[x2=5]"
-            // gives 2.
-            return Convert.ToInt32(Regex.Match(parameterRawText, @"[0-9]").Value);
+            // The digits after the operator are read. For example, "[x=12]" gives 12.
+            return Convert.ToInt32(Regex.Match(parameterRawText, @"(?<=[=<>])[0-9]+").Value);
         }
         public static ComparisonOperator ConvertRawToOperator(String rawString)
         {
-            // The alternation tries the single characters first, so "<>" is never returned and
-            // "[x<>3]" yields "<".
-            String operatorValue = Regex.Match(rawString, @"\=|\<|\>|\<\>").Value;
+            String operatorValue = Regex.Match(rawString, @"\<\>|\=|\<|\>").Value;
 
             return ConvertToOperator(operatorValue);
         }
@@ -55,13 +52,11 @@ namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
                 case "=":
                     comparisonOperator = ComparisonOperator.Equal;
                     break;
-                // The operators are mapped crosswise, "<" to GreaterThan and ">" to LesserThan.
-                // This reads the text as "value < field".
                 case "<":
-                    comparisonOperator = ComparisonOperator.GreaterThan;
+                    comparisonOperator = ComparisonOperator.LesserThan;
                     break;
                 case ">":
-                    comparisonOperator = ComparisonOperator.LesserThan;
+                    comparisonOperator = ComparisonOperator.GreaterThan;
                     break;
                 case "<>":
                     comparisonOperator = ComparisonOperator.NotEqual;
