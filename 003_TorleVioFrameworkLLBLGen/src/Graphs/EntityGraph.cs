@@ -228,8 +228,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// </summary>
         public void Apply()
         {
-            // A graph without a parent skips merging, but it still clears its deletes and takes a
-            // new savepoint.
+            // A graph without a parent skips merging and keeps its deletes for SaveToWork, but it
+            // takes a new savepoint.
             if (ParentGraph != null)
             {
                 switch (MergeType)
@@ -257,8 +257,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 }
             }
 
-            // Deletes are cleared after merging so that the next Apply does not send them again.
-            Deletes.Clear();
+            // A child clears its deletes after merging so the next Apply does not send them again.
+            if (ParentGraph != null) Deletes.Clear();
             CreateStartSavepoint();
 
             // Changes seen from now on count against the new savepoint.
