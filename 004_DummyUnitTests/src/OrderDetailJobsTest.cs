@@ -96,9 +96,12 @@ namespace DummyUnitTests
         [TestMethod]
         public void TestLinqAndQueryElements()
         {
-            // The adapter holds no entities until a store is given to it, so the queries run empty.
-            LinqMetaData metaData = new LinqMetaData();
-            Assert.AreEqual(0, metaData.OrderDetail.Where(o => o.Quantity > 1).Select(o => o.Price).Count());
+            // The queries read what was saved through the adapter.
+            DataAccessAdapterBase adapter = new DataAccessAdapterBase();
+            OrderDetailEntity saved = new OrderDetailEntity(Guid.NewGuid()) { Quantity = 2, Price = 4.5m };
+            Assert.IsTrue(adapter.SaveEntity(saved, false, false));
+            LinqMetaData metaData = new LinqMetaData(adapter);
+            Assert.AreEqual(4.5m, metaData.OrderDetail.Where(o => o.Id == saved.Id && o.Quantity > 1).Select(o => o.Price).Single());
             Assert.IsInstanceOfType(metaData.GetQueryableForEntity((int)EntityType.OrderDetailEntity), typeof(DataSource2<OrderDetailEntity>));
             Assert.IsNull(metaData.GetQueryableForEntity(99));
 
