@@ -641,11 +641,11 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                         // The new "<MappedFieldName>ObjectID" column is moved to the ordinal of
                         // the real FK field so it sits beside it. If the FK field is not in the
                         // table (for example when it was not projected), IndexOf gives -1 and
-                        // SetOrdinal will throw.
+                        // the new column stays at the end.
                         int origOrdinal = myDataTable.Columns.IndexOf(efc.Name);
                         int newOrdinal = origOrdinal;
                         DataColumn col = myDataTable.Columns.Add(relatedFieldName, typeof(Guid));
-                        col.SetOrdinal(newOrdinal);
+                        if (newOrdinal >= 0) col.SetOrdinal(newOrdinal);
                     }
                     if (relatedEntity == null)
                     {
