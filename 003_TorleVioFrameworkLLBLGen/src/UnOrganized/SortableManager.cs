@@ -69,9 +69,8 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
         {
             if (myEntity == null) return;
             int i = GetIndexOfEntity(myEntity);
-            // The last entity cannot move down; an empty view gives index -1 against Count - 1 of
-            // -1, which also returns.
-            if (i == EntityView.Count - 1) return;
+            // The last entity cannot move down; an entity not in the view (index -1) stays as well.
+            if (i < 0 || i == EntityView.Count - 1) return;
             TEntity nextEntity = GetEntityByIndex(i + 1);
             ReNumberSortables();
             int tempOrderNumber = GetSortOrder(myEntity);
@@ -120,7 +119,7 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
         private int GetSortOrder(TEntity myEntity)
         {
             IEntityFieldCore sortField = (IEntityFieldCore)myEntity.Fields[SortField.FieldIndex];
-            if (sortField.IsNull || sortField.CurrentValue == null)
+            if (sortField.CurrentValue == null)
             {
                 return 0;
             }
