@@ -749,15 +749,15 @@ namespace TorleVio.Framework.LLBLGen
             IEntityCore newEnt = null;
             if (GetDataAccessType<IEntityCore>(myEntity) == DataAccessType.SelfServicing)
             {
-                // The property must hold a collection that can be cast to EntityCollectionBase of
-                // EntityBase, or this cast throws.
-                EntityCollectionBase<EntityBase> myColl = (EntityCollectionBase<EntityBase>)ReflectionHelper.GetPropertyValue(myEntity, myFieldName);
-                newEnt = myColl.AddNew();
+                IEntityCollection myColl = (IEntityCollection)ReflectionHelper.GetPropertyValue(myEntity, myFieldName);
+                newEnt = myColl.EntityFactoryToUse.Create();
+                myColl.Add((IEntity)newEnt);
             }
             else
             {
-                EntityCollectionBase2<EntityBase2> myColl = (EntityCollectionBase2<EntityBase2>)ReflectionHelper.GetPropertyValue(myEntity, myFieldName);
-                newEnt = myColl.AddNew();
+                IEntityCollection2 myColl = (IEntityCollection2)ReflectionHelper.GetPropertyValue(myEntity, myFieldName);
+                newEnt = myColl.EntityFactoryToUse.Create();
+                myColl.Add((IEntity2)newEnt);
             }
             return newEnt;
         }
@@ -1796,9 +1796,8 @@ namespace TorleVio.Framework.LLBLGen
         public static IEntityFieldCore GetPrimaryKeyField(IEntityCore myEntity)
         {
             if (myEntity == null) return null;
-            List<EntityField> pkFields = new List<EntityField>();
-            // Each PK field must be a SelfServicing EntityField, or the foreach cast throws.
-            foreach (EntityField f in myEntity.PrimaryKeyFields)
+            List<IEntityFieldCore> pkFields = new List<IEntityFieldCore>();
+            foreach (IEntityFieldCore f in myEntity.PrimaryKeyFields)
             {
                 if (f.ContainingObjectName == GetEntityFactoryCore(myEntity).ForEntityName)
                 {
@@ -2229,11 +2228,10 @@ namespace TorleVio.Framework.LLBLGen
             // Related entities are detached before the fields are nulled, so FKs on loaded
             // children are cleared while the relations can still be found.
             RemoveAllRelatedEntities(myEntity, true, NULLEntityIsNew);
-            EntityField f;
+            IEntityFieldCore f;
             foreach (object field in myEntity.Fields)
             {
-                // Every field must be a SelfServicing EntityField, or this cast throws.
-                f = (EntityField)field;
+                f = (IEntityFieldCore)field;
                 f.ForcedCurrentValueWrite(null, null);
                 f.IsNull = true;
             }
@@ -2246,7 +2244,7 @@ namespace TorleVio.Framework.LLBLGen
 
             foreach (object field in myEntity.Fields)
             {
-                f = (EntityField)field;
+                f = (IEntityFieldCore)field;
                 f.IsChanged = false;
             }
 
@@ -2857,7 +2855,7 @@ namespace TorleVio.Framework.LLBLGen
         [Flags]
         public enum CloneMatchLevel : int
         {
-            SameInstanceOnly = 0,
+            SameInstanceOnly = 8,
             ClonedObjectID = 1,
             SamePrimaryKey = 2,
             AnyMatch = 4
