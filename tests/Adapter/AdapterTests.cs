@@ -248,6 +248,7 @@ namespace TorleVio.Tests.Adapter
             Assert.AreEqual(0, view.IndexOf(c));
             CollectionAssert.AreEqual(new[] { c, a }, view.Cast<CustomerEntity>().ToArray());
             Assert.AreEqual(2, view.ToEntityCollection().Count);
+            Assert.AreSame(customers, view.RelatedCollection);
 
             DataTable projection = new DataTable();
             view.CreateProjection(new List<IEntityPropertyProjector> { new EntityPropertyProjector(F("CustomerEntity", "Name"), "N") }, projection);

@@ -101,7 +101,7 @@ namespace TorleVio.Framework.LLBLGen.Containers
 
 		IEntityCollectionCore IEntityViewContainer.RelatedCollection
 		{
-			get { return this.RelatedCollection; }
+			get { return (IEntityCollectionCore)(myViewType == LLBLGenCommon.DataAccessType.SelfServicing ? (object)this.EntityView1.RelatedCollection : this.EntityView2.RelatedCollection); }
 		}
 
 		public ISortExpression Sorter
