@@ -85,6 +85,7 @@ namespace TorleVio.Framework.LLBLGen.old
             StopListening();
             myObserver = new ChildrenObserver(RootEntity, ListenTo);
             StartListeningCommon();
+            myObserver.StartObserving();
         }
         public void StartListening(ChildrenObserver Observer)
         {

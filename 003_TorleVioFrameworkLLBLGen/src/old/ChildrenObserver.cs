@@ -49,6 +49,10 @@ namespace TorleVio.Framework.LLBLGen.old
         /// first parent found wins, so a later path to the same entity does not overwrite it.
         /// </summary>
         internal Dictionary<IEntityCore, IEntityCore> myChildParentDictionary = new Dictionary<IEntityCore, IEntityCore>();
+        /// <summary>
+        /// The level that subscribed to each observed entity.
+        /// </summary>
+        internal Dictionary<IEntityCore, GraphObserverLevel> myLevels = new Dictionary<IEntityCore, GraphObserverLevel>();
 
         #endregion
 
@@ -98,18 +102,20 @@ namespace TorleVio.Framework.LLBLGen.old
         /// </summary>
         public void StartObserving()
         {
-            // The instance is not kept; the level objects stay alive only through the event
-            // handlers they attach to entities and collections.
+            // The instance is not kept; each level that subscribes is kept in myLevels, so
+            // StopObserving can detach it.
             GraphObserverLevel i = new GraphObserverLevel(this, myRootEntity, null);
         }
 
         public void StopObserving()
         {
+            foreach (GraphObserverLevel level in myLevels.Values) level.StopObserving();
+            myLevels.Clear();
+            myObservedEntities.Clear();
         }
 
         /// <summary>
-        /// After this call the collections are null, so any event still arriving from a subscribed
-        /// entity will throw when a level tries to look up observed entities.
+        /// After this call the collections are null.
         /// </summary>
         public void Dispose()
         {

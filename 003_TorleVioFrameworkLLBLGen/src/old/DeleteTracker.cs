@@ -45,8 +45,8 @@ namespace TorleVio.Framework.LLBLGen.old
             SaveWith(myTransaction, true);
         }
         /// <summary>
-        /// Each tracked collection is enlisted in the transaction. With AutoDelete the whole
-        /// DeleteMulti runs once per tracked collection, not once overall.
+        /// Each tracked collection is enlisted in the transaction. With AutoDelete the deletes of
+        /// all tracked collections run once, in that transaction.
         /// </summary>
         public void SaveWith(TransactionBase myTransaction, bool AutoDelete)
         {
@@ -54,11 +54,11 @@ namespace TorleVio.Framework.LLBLGen.old
             foreach (IEntityCollectionCore curList in this.myList)
             {
                 myTransaction.Add((ITransactionalElement)curList);
+            }
 
-                if (AutoDelete)
-                {
-                    DeleteMulti();
-                }
+            if (AutoDelete)
+            {
+                DeleteMulti(myTransaction);
             }
 
             // The trackers are emptied after enlisting, so a second call does not enlist or delete

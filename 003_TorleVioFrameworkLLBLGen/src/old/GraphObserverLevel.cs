@@ -14,6 +14,8 @@ namespace TorleVio.Framework.LLBLGen.old
         protected ChildrenObserver myRootObserver;
         protected IEntityCore myParentEntity;
         protected IEntityCore myEntity;
+        private List<IEntityCollectionCore> myCollections = new List<IEntityCollectionCore>();
+        private List<ParentObserver> myParentObservers = new List<ParentObserver>();
 
         public GraphObserverLevel(ChildrenObserver RootObserver, IEntityCore Entity, IEntityCore ParentEntity)
         {
@@ -51,6 +53,7 @@ namespace TorleVio.Framework.LLBLGen.old
                 return;
 
             myRootObserver.myObservedEntities.Add(myEntity);
+            myRootObserver.myLevels.Add(myEntity, this);
             // The root is observed but its own property changes are not forwarded.
             if (!Object.ReferenceEquals(myEntity, myRootObserver.myRootEntity))
             {
@@ -78,6 +81,7 @@ namespace TorleVio.Framework.LLBLGen.old
                             // already present do not raise ChildCollectionEntityAdded.
                             ChildCollectionItem.EntityRemoved += ChildCollectionEntityRemoved;
                             ChildCollectionItem.EntityAdded += ChildCollectionEntityAdded;
+                            myCollections.Add(ChildCollectionItem);
                         }
                     }
                 }
@@ -101,6 +105,7 @@ namespace TorleVio.Framework.LLBLGen.old
                     // the sibling is walked once it appears.
                     ParentObserver parentObserver = new ParentObserver(myEntity, relation);
                     parentObserver.ParentChangedOrLoaded += SiblingChangedOrLoadedHandler;
+                    myParentObservers.Add(parentObserver);
                 }
             }
         }
@@ -130,13 +135,29 @@ namespace TorleVio.Framework.LLBLGen.old
         {
             IEntityCore entityToRemove = e.InvolvedEntity;
 
-            // Only this level's handler is removed; the removed entity's own level and its
+            // The removed entity's own level stops forwarding its property changes; its
             // collection subscriptions stay attached, and it stays in the observed list.
-            entityToRemove.PropertyChanged -= EntityPropertyChanged;
+            GraphObserverLevel removedLevel;
+            if (myRootObserver.myLevels.TryGetValue(entityToRemove, out removedLevel))
+                entityToRemove.PropertyChanged -= removedLevel.EntityPropertyChanged;
 
             myRootObserver.RaiseChildCollectionEntityRemovedEvent(myEntity, entityToRemove, myParentEntity);
             myRootObserver.RaiseChildChangedEvent(myEntity, myParentEntity);
             myRootObserver.RaiseChildChangedEvent(entityToRemove, myEntity);
+        }
+
+        /// <summary>
+        /// Detaches every handler this level attached.
+        /// </summary>
+        internal void StopObserving()
+        {
+            myEntity.PropertyChanged -= EntityPropertyChanged;
+            foreach (IEntityCollectionCore collection in myCollections)
+            {
+                collection.EntityRemoved -= ChildCollectionEntityRemoved;
+                collection.EntityAdded -= ChildCollectionEntityAdded;
+            }
+            foreach (ParentObserver parentObserver in myParentObservers) parentObserver.Dispose();
         }
 
         private void SiblingChangedOrLoadedHandler(ParentChangedEventArgs e)
