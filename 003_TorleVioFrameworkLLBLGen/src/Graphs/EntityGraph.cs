@@ -106,6 +106,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             GraphObserver.ChildAdded += new GraphObserver.CollectionChangedDelegate(ChildAddedHandler);
             GraphObserver.ChildRemoved += new GraphObserver.CollectionChangedDelegate(ChildRemovedHandler);
             GraphObserver.FieldChanged += new GraphObserver.FieldChangedDelegate(FieldChangedHandler);
+            GraphObserver.EntityDeleteChanged += new GraphObserver.EntityDeleteChangedDelegate(EntityDeleteChangedHandler);
             // Handlers are attached first so that no change after StartListening goes unreported.
             GraphObserver.StartListening(RootEntity);
 
@@ -145,6 +146,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
             CacheAdapterBase cacheAdapter = (TSavepointCacheAdapter)Activator.CreateInstance(typeof(TSavepointCacheAdapter));
             cacheAdapter.CacheObject(StartGraphCacheKey.ToString(), SavepointEntity);
+            _startGraph = null;
         }
 
         private SilentEntityGraph ExtractStartSavepointFromCacheAdapter()
@@ -169,7 +171,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         {
             get
             {
-                // The first read pulls the savepoint out of the cache, and later reads reuse it.
+                // The first read after each savepoint pulls it out of the cache, and later reads reuse it.
                 if (_startGraph == null)
                     _startGraph = ExtractStartSavepointFromCacheAdapter();
 
@@ -326,6 +328,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
         public bool isChildOf(IGraphManagedEntity myEntity, IGraphManagedEntity myChildInQuestion)
         {
+            FillRelationDictionaries();
             if (myChildDictionary.ContainsKey(myEntity) && myChildDictionary[myEntity].Contains(myChildInQuestion))
                 return true;
             else
@@ -334,10 +337,40 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
         public bool isParentOf(IGraphManagedEntity myEntity, IGraphManagedEntity myParentInQuestion)
         {
+            FillRelationDictionaries();
             if (myParentDictionary.ContainsKey(myEntity) && myParentDictionary[myEntity].Contains(myParentInQuestion))
                 return true;
             else
                 return false;
+        }
+
+        /// <summary>
+        /// Fills both dictionaries from the graph as it is now: every entity below an entity, at
+        /// any depth, and every entity above it.
+        /// </summary>
+        private void FillRelationDictionaries()
+        {
+            myChildDictionary.Clear();
+            myParentDictionary.Clear();
+            foreach (IGraphManagedEntity myEntity in GetAllEntitiesInGraph())
+                AddDescendants(myEntity, myEntity);
+        }
+
+        private void AddDescendants(IGraphManagedEntity myAncestor, IGraphManagedEntity myEntity)
+        {
+            foreach (IEnumerable myChildren in LLBLGenCommon.GetChildEntities(myEntity).Values)
+            {
+                if (myChildren == null) continue;
+                foreach (IGraphManagedEntity myChild in myChildren)
+                {
+                    if (!myChildDictionary.ContainsKey(myAncestor)) myChildDictionary.Add(myAncestor, new List<IGraphManagedEntity>());
+                    if (!myParentDictionary.ContainsKey(myChild)) myParentDictionary.Add(myChild, new List<IGraphManagedEntity>());
+                    if (myChildDictionary[myAncestor].Contains(myChild)) continue;
+                    myChildDictionary[myAncestor].Add(myChild);
+                    myParentDictionary[myChild].Add(myAncestor);
+                    AddDescendants(myAncestor, myChild);
+                }
+            }
         }
 
         public override void MarkForDelete(IGraphManagedEntity myEntity)
@@ -403,6 +436,12 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         {
             OnGraphChanged(true);
         }
+        private void EntityDeleteChangedHandler(object sender, GraphActionDeleteChangeArgs e)
+        {
+            OnGraphChanged(true);
+            if (EntityDeleteChanged != null)
+                EntityDeleteChanged(this, e);
+        }
         #endregion GraphChanged
 
         #region IEntityGraphInternal  - Hidden (explicit) interface implementation
@@ -428,6 +467,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
                     // After disposal these references are null, so the graph must not be used
                     // again.
+                    GraphObserver.StopListening();
                     ChildGraphs = null;
                     GraphManager = null;
                     GraphObserver = null;

@@ -259,6 +259,10 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 				if (disposing)
 				{
 					myEntity.PropertyChanged -= EntityPropertyChangedHandler;
+					foreach (CollectionObserver observer in myCollections)
+					{
+						observer.Dispose();
+					}
 				}
 
 				myCollections = null;

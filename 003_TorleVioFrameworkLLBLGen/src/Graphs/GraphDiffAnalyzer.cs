@@ -41,8 +41,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             myRevisedGraph = argRevisedGraph;
             myOriginalRootEntity = myOriginalGraph.RootEntity;
             // The revised root is looked up by matching ObjectID against the original root, so the
-            // revised graph's own RootEntity reference is not used directly.
-            myRevisedRootEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInGraph(myOriginalRootEntity, myRevisedGraph.RootEntity, LLBLGenCommon.CloneMatchLevel.ClonedObjectID);
+            // revised graph's own RootEntity reference is not used directly. The original root itself
+            // counts as well, for a revised graph that shares it (a merge point after its first Apply).
+            myRevisedRootEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInGraph(myOriginalRootEntity, myRevisedGraph.RootEntity, LLBLGenCommon.CloneMatchLevel.ClonedObjectID | LLBLGenCommon.CloneMatchLevel.SameInstanceOnly);
             // Fields, parents and children are diffed before pending deletes. DiffDeletes reads
             // only the revised graph's delete list and does not depend on the tree walk.
             DiffEntity(myOriginalRootEntity, myRevisedRootEntity, null, null);

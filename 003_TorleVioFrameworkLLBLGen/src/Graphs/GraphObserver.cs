@@ -138,9 +138,11 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// </summary>
         internal void FireEventParentChanged(GraphActionParentChangedArgs e)
         {
-            // This parent points to newEntity so lets' add it to the graph so we can keep track of it.
+            // This parent points to newEntity so lets' add it to the graph so we can keep track of it,
+            // and of the entities it brings along.
             if(e.EndEntity != null)
-                AddToObserver(e.EndEntity);
+                foreach (IGraphManagedEntity myEntity in LLBLGenCommon.GetEntitiesInGraph(e.EndEntity))
+                    AddToObserver(myEntity);
 
             if (ParentChanged != null) ParentChanged(this, e);
         }
@@ -150,9 +152,11 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// </summary>
         internal void FireEventChildAdded(GraphActionCollectionChangedArgs e)
         {
-            // This parent points to newEntity so lets' add it to the graph so we can keep track of it.
+            // This parent points to newEntity so lets' add it to the graph so we can keep track of it,
+            // and of the entities it brings along.
             if (e.EndEntity != null)
-                AddToObserver(e.EndEntity);
+                foreach (IGraphManagedEntity myEntity in LLBLGenCommon.GetEntitiesInGraph(e.EndEntity))
+                    AddToObserver(myEntity);
             
             if (ChildAdded != null) ChildAdded(this, e);
         }
