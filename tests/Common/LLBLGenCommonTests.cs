@@ -28,6 +28,19 @@ namespace TorleVio.Tests.Common
 		public void LoadDefaultValues() { Name = "(new customer)"; }
 	}
 
+	/// <summary>A self-servicing note whose Notes collection is the link to an AuditCore subtype.</summary>
+	public class AuditedNoteEntity : NoteEntity
+	{
+		public NoteCollection Notes { get; } = new NoteCollection();
+
+		public override List<IEntityRelation> GetAllRelations()
+		{
+			EntityRelation audit = new EntityRelation(RelationType.OneToMany, "Notes", true);
+			audit.InheritanceInfoFkSideEntity = new InheritanceInfo("AuditCore");
+			return new List<IEntityRelation> { audit };
+		}
+	}
+
 	[TestClass]
 	public class LLBLGenCommonTests
 	{
@@ -61,6 +74,10 @@ namespace TorleVio.Tests.Common
 			Assert.AreEqual(typeof(OrderDetailEntity), L.GetEntityType(details));
 			Assert.AreEqual(L.DataAccessType.Adapter, L.GetDataAccessType(typeof(OrderDetailEntity)));
 			Assert.AreEqual(L.DataAccessType.Adapter, L.GetEntityClassType(details));
+			Assert.AreEqual(L.DataAccessType.SelfServicing, L.GetDataAccessType(typeof(NoteEntity)));
+			Assert.IsInstanceOfType(L.CreateEntityCollection<NoteEntity>(), typeof(NoteCollection));
+			Assert.AreEqual(typeof(NoteEntity), L.GetEntityType(new NoteCollection()));
+			Assert.IsInstanceOfType(L.CreateEntityField(typeof(NoteEntity), "Text"), typeof(EntityField));
 			IEntityFieldCore quantity = L.CreateEntityField(typeof(OrderDetailEntity), "Quantity");
 			Assert.IsInstanceOfType(quantity, typeof(EntityField2));
 			Assert.AreEqual(typeof(int), quantity.DataType);
@@ -150,6 +167,14 @@ namespace TorleVio.Tests.Common
 			L.DeleteEntityCollection((IEntityCollection2)L.CreateEntityCollectionCore((IEntityCollectionCore)o1.OrderLines, true), false, adapter);
 			Assert.AreEqual(0, o1.OrderLines.Count);
 			Assert.IsFalse(adapter.FetchEntity(new OrderLineEntity { Id = line.Id }, null));
+
+			NoteEntity note = new NoteEntity();
+			note.Save();
+			Assert.IsTrue(note.Refetch());
+			NoteCollection notes = new NoteCollection { note };
+			L.DeleteEntity(note, false, notes);
+			Assert.AreEqual(0, notes.Count);
+			Assert.IsFalse(note.Refetch());
 		}
 
 		[TestMethod]
@@ -159,6 +184,8 @@ namespace TorleVio.Tests.Common
 			IEntityCore audit = L.CreateAuditCoreEntity(c);
 			Assert.IsInstanceOfType(audit, typeof(OrderEntity));
 			Assert.AreSame(audit, c.Orders[0]);
+			AuditedNoteEntity note = new AuditedNoteEntity();
+			Assert.AreSame(L.CreateAuditCoreEntity(note), note.Notes[0]);
 		}
 
 		[TestMethod]
@@ -236,6 +263,7 @@ namespace TorleVio.Tests.Common
 			Assert.IsTrue(L.ContainsNULLEntity(c.Orders));
 			Assert.AreSame(nullOrder, L.GetNULLEntity(c.Orders));
 			Assert.AreEqual(3, c.Orders.Count);
+			Assert.IsTrue(L.isNULLEntity(L.CreateNullEntity<NoteEntity>(new NoteCollection())));
 		}
 	}
 }
