@@ -92,6 +92,7 @@ namespace TorleVio.Tests.Adapter
             path.Add(EntityRelations.CustomerOrders);
             Assert.IsTrue(wrapper.FetchEntity(fetched, path));
             Assert.AreEqual(tag, fetched.Name);
+            Assert.IsFalse(fetched.IsNew || fetched.IsDirty);
             Assert.AreEqual("r1", fetched.Orders.Single().Reference);
             Assert.IsFalse(wrapper.FetchEntity(new CustomerEntity()));
         }
