@@ -87,7 +87,7 @@ namespace TorleVio.Tests.Saving
 			CollectionAssert.AreEqual(new IEntityCore[] { l2, o2 }, new DeleteCommitOrder().GetCommitOrder(new List<IEntityCore> { o2, l2 }).ToList());
 		}
 
-		/// <summary>A delete marked in a child graph reaches the root on Apply and leaves the root's graph in memory.</summary>
+		/// <summary>A delete marked in a child graph reaches the root on Apply, which drops the entity from its graph in memory.</summary>
 		[TestMethod]
 		public void SaveToWork_DeleteFromChildGraph()
 		{
@@ -118,6 +118,7 @@ namespace TorleVio.Tests.Saving
 			var keep = new GraphNote { Text = "keep" };
 			var gone = new GraphNote { Text = "gone" };
 			gone.Save();
+			Assert.IsTrue(Stored(gone));
 			var manager = new GraphManager<GraphCache>(keep);
 			manager.RootGraph.MarkForDelete(gone);
 
