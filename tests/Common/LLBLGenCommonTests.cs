@@ -137,7 +137,7 @@ namespace TorleVio.Tests.Common
 			L.SetRelatedEntityID(o3, c, EntityRelations.OrderCustomer);
 			Assert.AreEqual(c.Id, o3.CustomerId);
 
-			c.Orders.RemovedEntitiesTracker = new EntityCollection<OrderEntity>(new EntityFactory<OrderEntity>());
+			L.SetRemovedEntitiesTracker(c.Orders, new EntityCollection<OrderEntity>(new EntityFactory<OrderEntity>()));
 			L.RemoveFromAllParents(o2, true, true);
 			Assert.IsFalse(c.Orders.Contains(o2));
 			Assert.AreEqual(0, L.GetRemovedEntitiesTracker(c.Orders).Count);
