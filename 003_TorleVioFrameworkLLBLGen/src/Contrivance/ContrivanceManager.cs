@@ -86,14 +86,34 @@ namespace TorleVio.Framework.LLBLGen.Contrivance
             return buildPK;
         }
 
+        /// <summary>
+        /// Joins across the relation, filtered by the given entity's primary key values.
+        /// </summary>
         public IRelationPredicateBucket ConstructPredicateBucketUsingRelation(IEntity2 nonContrivedEntity, IEntityRelation relation)
         {
-            throw new NotImplementedException();
+            IRelationPredicateBucket filter = new RelationPredicateBucket();
+            filter.Relations.Add(relation);
+            foreach (IEntityFieldCore field in nonContrivedEntity.PrimaryKeyFields)
+            {
+                filter.PredicateExpression.Add((EntityField2)field == field.CurrentValue);
+            }
+            return filter;
         }
 
+        /// <summary>
+        /// The SQL, as the preview adapter records it, that reads the field at fieldIndex of the
+        /// entity the relation reaches from the given entity.
+        /// </summary>
         public RawSqlDbCall ConstructSqlForFieldUsingRelation(IEntity2 nonContrivedEntity, IEntityRelation relation, int fieldIndex)
         {
-            throw new NotImplementedException();
+            IEntity2 relatedEntity = (IEntity2)LLBLGenCommon.CreateEntityUsingRelation(relation, nonContrivedEntity.GetType());
+            IEntityFields2 fields = new EntityFields2(1);
+            fields.DefineField(relatedEntity.Fields[fieldIndex], 0);
+            using (ISqlGeneratorAdapter generator = GetPreviewAdapter())
+            {
+                generator.FetchTypedList(fields, new DataTable(), ConstructPredicateBucketUsingRelation(nonContrivedEntity, relation), 0, null, true);
+                return new RawSqlDbCall(generator.SqlCommands.Last());
+            }
         }
 
         public void ConstructContrivedPk(IContrivableEntity startEntity, IEntityRelation relation, ISqlGeneratorAdapter generator)
