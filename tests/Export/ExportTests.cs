@@ -71,13 +71,14 @@ namespace TorleVio.Tests.Export
 		}
 
 		[TestMethod]
-		public void ExportAsDataSet_ForeignKeyFieldNotExported_ObjectIdColumnStillRelates()
+		public void ExportAsDataSet_KeyFieldsOnly_ObjectIdColumnsRelateAndEmptyCollectionGivesEmptyTable()
 		{
 			var customer = new CustomerEntity { Name = "C" };
 			var order = new ReferenceOrderEntity { Reference = "C", Customer = customer };
 			var exporter = new GraphExporter { OnlyIncludeKeyFields = true };
 			exporter.Add(customer);
 			exporter.Add(order);
+			exporter.Add(order.OrderLines);
 
 			DataSet ds = exporter.ExportAsDataSet();
 
@@ -85,6 +86,10 @@ namespace TorleVio.Tests.Export
 			Assert.IsFalse(orders.Columns.Contains("Reference"));
 			Assert.AreEqual(orders.Columns.Count - 1, orders.Columns["CustomerObjectID"].Ordinal);
 			Assert.AreEqual(customer.ObjectID, orders.Rows[0].GetParentRow("Customer-Order")["ObjectID"]);
+			// The empty collection is exported through a placeholder entity that is not added to it.
+			Assert.AreEqual(0, ds.Tables["OrderLine"].Rows.Count);
+			Assert.IsTrue(ds.Tables["OrderLine"].Columns.Contains("OrderObjectID"));
+			Assert.AreEqual(0, order.OrderLines.Count);
 		}
 	}
 }
