@@ -153,14 +153,18 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 var realAction = (GraphActionFieldChangedArgs)myGraphAction;
                 // The new and old values are passed in swapped positions, so applying this action
                 // sets the field back to its old value.
-                reversedAction = new GraphActionFieldChangedArgs(realAction.Entity, realAction.FieldName, realAction.FieldIndex, realAction.OldValue, realAction.NewValue);
+                reversedAction = new GraphActionFieldChangedArgs(realAction.Entity, realAction.FieldName, realAction.FieldIndex, realAction.OldValue, realAction.NewValue, realAction.IsDatabaseField);
             }
             if (myGraphAction is GraphActionParentChangedArgs)
             {
                 var realAction = (GraphActionParentChangedArgs)myGraphAction;
-                // The old parent is passed where the current one was, and the current one as the
-                // old one, so merging restores the previous parent.
-                reversedAction = new GraphActionParentChangedArgs(realAction.StartEntity, realAction.RelationToEndEntity, realAction.OldEndEntity, realAction.EndEntity);
+                // The old parent (or, for a change through the foreign key, the old key values) is
+                // passed where the current one was, and the current one as the old one, so merging
+                // restores the previous parent.
+                if (realAction.ChangeMethod == LLBLGenCommon.EntityDataSourceSpecification.ByID)
+                    reversedAction = new GraphActionParentChangedArgs(realAction.StartEntity, realAction.RelationToEndEntity, realAction.OldForeignKeys, realAction.ForeignKeys);
+                else
+                    reversedAction = new GraphActionParentChangedArgs(realAction.StartEntity, realAction.RelationToEndEntity, realAction.OldEndEntity, realAction.EndEntity);
 
             }
             if (myGraphAction is GraphActionCollectionChangedArgs)

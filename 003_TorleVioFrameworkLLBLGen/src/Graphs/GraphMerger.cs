@@ -170,6 +170,11 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// <param name="myActions"></param>
         public void Merge(IEntityGraph myGraphToApplyTo, IList<IEntityGraphAction> myActions)
         {
+            // The actions hold this graph's own entities: it is both original and migration graph, and entities now out of it (a removed child) are taken from the actions.
+            myOriginalGraph = myMigrationGraph = myGraphToApplyTo;
+            ((ISilentEntityGraphInternal)myGraphToApplyTo).BuildLookupCache();
+            foreach (GraphActionRelationChangedArgsBase myRelationAction in myActions.OfType<GraphActionRelationChangedArgsBase>().Where(a => a.EndEntity != null))
+                ((ISilentEntityGraphInternal)myGraphToApplyTo).LookupCache.TryAdd(myRelationAction.EndEntity.ObjectID, myRelationAction.EndEntity);
             IGraphManagedEntity MatchedEntity;
             foreach (IEntityGraphAction myAction in myActions)
             {
@@ -194,6 +199,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                         var ChildDiff = (GraphActionCollectionChangedArgs)myAction;
                         MergeChild(MatchedEntity, ChildDiff);
                     }
+
+                    if (myAction is GraphActionDeleteChangeArgs)
+                        MergeDelete((GraphActionDeleteChangeArgs)myAction);
                 }
             }
         }
@@ -205,8 +213,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// <param name="myDifference"></param>
         private void MergeField(IGraphManagedEntity myEntity, GraphActionFieldChangedArgs myDifference)
         {
-            IEntityFieldCore OldField = LLBLGenCommon.GetEntityField(myEntity, myDifference.FieldIndex);
-            IEntityFieldCore NewField = LLBLGenCommon.GetEntityField(myDifference.Entity, myDifference.FieldIndex);
+            // An in-memory property has no field (index -1): the events get null fields and the property is set by name.
+            IEntityFieldCore OldField = myDifference.IsDatabaseField ? LLBLGenCommon.GetEntityField(myEntity, myDifference.FieldIndex) : null;
+            IEntityFieldCore NewField = myDifference.IsDatabaseField ? LLBLGenCommon.GetEntityField(myDifference.Entity, myDifference.FieldIndex) : null;
 
             //check events
 
@@ -215,9 +224,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             {
                 MergingField(myEntity, (IGraphManagedEntity)myDifference.Entity, OldField, NewField, ce);
             }
-            if (!ce.Cancel && !FireEventsOnly && !OldField.IsReadOnly)
+            if (!ce.Cancel && !FireEventsOnly && (OldField == null || !OldField.IsReadOnly))
             {
-                ReflectionHelper.SetPropertyValue(myEntity, OldField.Name, myDifference.NewValue);
+                ReflectionHelper.SetPropertyValue(myEntity, myDifference.FieldName, myDifference.NewValue);
             }
         }
         private void MergeParent(IGraphManagedEntity myEntity, GraphActionParentChangedArgs myDifference)
@@ -239,7 +248,12 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 if (myDifference.EndEntity != null)
                     SetAsParent = ((ISilentEntityGraphInternal)myMigrationGraph).LookupCache[myDifference.EndEntity.ObjectID];
 
-                LLBLGenCommon.SetRelatedEntity(myEntity, SetAsParent, myDifference.RelationToEndEntity);
+                // A change made through the foreign key carries no parent entity: its key values are set.
+                if (myDifference.ChangeMethod == LLBLGenCommon.EntityDataSourceSpecification.ByID)
+                    foreach (IEntityFieldCore myForeignKey in myDifference.ForeignKeys)
+                        ReflectionHelper.SetPropertyValue(myEntity, myForeignKey.Name, myForeignKey.CurrentValue);
+                else
+                    LLBLGenCommon.SetRelatedEntity(myEntity, SetAsParent, myDifference.RelationToEndEntity);
             }
         }
         private void MergeChildAdded(IGraphManagedEntity myEntity, GraphActionCollectionChangedArgs myDifference)
