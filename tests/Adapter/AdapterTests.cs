@@ -31,6 +31,13 @@ namespace TorleVio.Tests.Adapter
         private static EntityField2 F(string entity, string field) { return FieldInfoProvider.Field(entity, field); }
     }
 
+    /// <summary>A typed list of orders with their customer's name.</summary>
+    public class OrderList : DataTable, ITypedListLgp2
+    {
+        public IRelationPredicateBucket GetRelationInfo() { RelationPredicateBucket bucket = new RelationPredicateBucket(); bucket.Relations.Add(EntityRelations.OrderCustomer); return bucket; }
+        public IEntityFields2 GetFieldsInfo() { return AdapterTests.Fields(FieldInfoProvider.Field("OrderEntity", "Reference"), FieldInfoProvider.Field("CustomerEntity", "Name")); }
+    }
+
     [TestClass]
     public class AdapterTests
     {
@@ -130,6 +137,9 @@ namespace TorleVio.Tests.Adapter
             DataTable list = new DataTable();
             wrapper.FetchDynamicList(Fields(F("OrderEntity", "Reference"), F("CustomerEntity", "Name")), list, bucket, null);
             CollectionAssert.AreEquivalent(new[] { "x1", "x2" }, list.Rows.Cast<DataRow>().Select(r => (string)r["Reference"]).ToArray());
+            OrderList orders = new OrderList();
+            wrapper.FetchTypedList(orders, new PredicateExpression(F("CustomerEntity", "Name") == "Acme Bolts " + tag), null);
+            CollectionAssert.AreEquivalent(new[] { "x1", "x2" }, orders.Rows.Cast<DataRow>().Select(r => (string)r["Reference"]).ToArray());
             DataTable secondPage = new DataTable();
             wrapper.FetchDynamicList(Fields(F("OrderEntity", "Reference")), secondPage, bucket,
                 new SortExpression(F("OrderEntity", "Reference") | SortOperator.Ascending), 0, false, null, 1, 2, null);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using TorleVio.Framework.LLBLGen;
 using TorleVio.Framework.LLBLGen.Helpers;
@@ -12,12 +11,10 @@ namespace TorleVio.Tests.Export
 	[TestClass]
 	public class CloneTests
 	{
-		/// <summary>CloneManager is internal and nothing in the library creates it, so it is reached by reflection.</summary>
-		private static T CloneEntityAsNew<T>(T entity, CloneHelper.CloneNewEntityLevel level, RelationFilter filter)
+		/// <summary>CloneManager is internal (visible to the tests) and nothing in the library creates it.</summary>
+		private static T CloneEntityAsNew<T>(T entity, CloneHelper.CloneNewEntityLevel level, RelationFilter filter) where T : SD.LLBLGen.Pro.ORMSupportClasses.IEntityCore
 		{
-			Type type = typeof(CloneHelper).Assembly.GetType("TorleVio.Framework.LLBLGen.CloneManager");
-			MethodInfo method = type.GetMethods().Single(m => m.Name == "CloneEntityAsNew" && m.GetParameters().Length == 4);
-			return (T)method.MakeGenericMethod(typeof(T)).Invoke(Activator.CreateInstance(type, true), new object[] { entity, level, false, filter });
+			return new CloneManager().CloneEntityAsNew<T>(entity, level, false, filter);
 		}
 
 		// G7
