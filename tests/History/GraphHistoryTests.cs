@@ -1,27 +1,14 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
-using TorleVio.Framework.Caching;
 using TorleVio.Framework.LLBLGen;
 using TorleVio.Framework.LLBLGen.Graphs;
 using TorleVio.Tests.Entities.EntityClasses;
 
 namespace TorleVio.Tests.History
 {
-	/// <summary>The caller's savepoint cache: EntityGraph creates one per write and read, so the store is static.</summary>
-	public class HistoryCache : CacheAdapterBase
-	{
-		private static readonly ConcurrentDictionary<string, object> Store = new ConcurrentDictionary<string, object>();
-		protected override object OnGetCachedObject(string cacheKey) { object o; Store.TryGetValue(cacheKey, out o); return o; }
-		protected override void OnCacheObject(string cacheKey, object toCache) { Store[cacheKey] = toCache; }
-		protected override void OnRemoveCachedItem(string cacheKey) { object o; Store.TryRemove(cacheKey, out o); }
-		protected override void OnClearCache() { Store.Clear(); }
-		protected override bool OnCheckCacheContainsItem(string cacheKey) { return Store.ContainsKey(cacheKey); }
-	}
-
 	/// <summary>An order with an in-memory property (no field) that raises PropertyChanged.</summary>
 	[Serializable]
 	public class NotedOrder : OrderEntity
@@ -43,7 +30,7 @@ namespace TorleVio.Tests.History
 			var order2 = new OrderEntity { Reference = "O2", Customer = customer };
 			var line1 = new OrderLineEntity { Product = "P1", Quantity = 1, Order = order1 };
 			var line2 = new OrderLineEntity { Product = "P2", Quantity = 2, Order = order1 };
-			var graph = new EntityGraph<HistoryCache>(customer);
+			var graph = new EntityGraph<TorleVio.Tests.Graphs.GraphCache>(customer);
 			GraphHistory history = graph.GraphHistory;
 			var added = new List<IEntityGraphAction>();
 			GraphHistoryVersionChangedArgs versionChanged = null;
@@ -84,7 +71,7 @@ namespace TorleVio.Tests.History
 		{
 			Guid customerA = Guid.NewGuid();
 			var order = new NotedOrder { Reference = "R", CustomerId = customerA, Note = "n1" };
-			var graph = new EntityGraph<HistoryCache>(order);
+			var graph = new EntityGraph<TorleVio.Tests.Graphs.GraphCache>(order);
 			GraphHistory history = graph.GraphHistory;
 			order.Note = "n1b";
 			GraphHistoryVersion version = history.CreateRestorePoint();
