@@ -1,8 +1,8 @@
 // Stand-in for the ORM runtime, written from this code's callers (not the product's source).
 // Fields: one EntityField2 per entity field holding its current and database (original) value with
-// the IsChanged / IsNull flags, the EntityFields2 set of them, and the FieldInfo metadata they share.
+// the IsChanged / IsNull flags (in EntityFieldBase, shared with the self-servicing EntityField and
+// EntityProperty), the EntityFields2 set of them, and the FieldInfo metadata they share.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace SD.LLBLGen.Pro.ORMSupportClasses
@@ -79,8 +79,10 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	{
 	}
 
+	/// <summary>What the fields of both templates (and EntityProperty) share: the metadata read from the
+	/// field info, and the current and database values with the IsChanged / IsNull flags.</summary>
 	[Serializable]
-	public partial class EntityField2 : IEntityField2
+	public abstract partial class EntityFieldBase : IEntityFieldCore
 	{
 		private IFieldInfo _fieldInfo;
 		private object _currentValue;
@@ -89,7 +91,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		// A field nobody has read from the database holds no database value.
 		private bool _isNull = true;
 
-		public EntityField2(IFieldInfo fieldInfo)
+		protected EntityFieldBase(IFieldInfo fieldInfo)
 		{
 			_fieldInfo = fieldInfo;
 		}
@@ -120,17 +122,25 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			set { _isChanged = value; }
 		}
 
-		public bool IsNull
+		public virtual bool IsNull
 		{
 			get { return _isNull; }
 			set { _isNull = value; }
 		}
 
-		public void ForcedCurrentValueWrite(object value, object dbValue)
+		public virtual void ForcedCurrentValueWrite(object value, object dbValue)
 		{
 			_currentValue = value;
 			_dbValue = dbValue;
 			_isNull = (dbValue == null);
+		}
+	}
+
+	[Serializable]
+	public partial class EntityField2 : EntityFieldBase, IEntityField2
+	{
+		public EntityField2(IFieldInfo fieldInfo) : base(fieldInfo)
+		{
 		}
 	}
 
@@ -141,51 +151,18 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	[Serializable]
-	public partial class EntityFields2 : IEntityFields2
+	public partial class EntityFields2 : EntityFieldsBase<IEntityField2>, IEntityFields2
 	{
-		private IEntityField2[] _fields;
 		[NonSerialized]
 		private IInheritanceInfoProvider _inheritanceInfoProvider;
 		private Dictionary<string, int> _entityFieldStartIndexesPerEntity;
-		private bool _isDirty;
-		private EntityState _state = EntityState.New;
 
 		/// <summary>An empty set of amountFields slots, filled through the indexer.</summary>
 		public EntityFields2(int amountFields, IInheritanceInfoProvider inheritanceInfoProviderToUse, Dictionary<string, int> entityFieldStartIndexesPerEntity)
+			: base(amountFields)
 		{
-			_fields = new IEntityField2[amountFields];
 			_inheritanceInfoProvider = inheritanceInfoProviderToUse;
 			_entityFieldStartIndexesPerEntity = entityFieldStartIndexesPerEntity;
-		}
-
-		public IEntityField2 this[int index]
-		{
-			get { return _fields[index]; }
-			set { _fields[index] = value; }
-		}
-
-		public int Count { get { return _fields.Length; } }
-
-		public bool IsDirty
-		{
-			get { return _isDirty; }
-			set { _isDirty = value; }
-		}
-
-		public EntityState State
-		{
-			get { return _state; }
-			set { _state = value; }
-		}
-
-		public IEnumerator<IEntityFieldCore> GetEnumerator()
-		{
-			return ((IEnumerable<IEntityFieldCore>)_fields).GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 }

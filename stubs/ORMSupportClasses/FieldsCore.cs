@@ -1,7 +1,9 @@
 // Stand-in for the ORM runtime, written from this code's callers (not the product's source).
 // Field members shared by both templates: the field set every entity exposes through IEntityCore
-// (by index and by name), the rest of a field's metadata, and field clones.
+// (by index and by name) and EntityFieldsBase behind both field set classes, the rest of a field's
+// metadata, and field clones.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace SD.LLBLGen.Pro.ORMSupportClasses
@@ -38,7 +40,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		void DefineField(IEntityField2 field, int index);
 	}
 
-	public partial class EntityField2
+	public abstract partial class EntityFieldBase
 	{
 		public bool IsReadOnly { get { return _fieldInfo.IsReadOnly; } }
 		public bool IsNullable { get { return _fieldInfo.IsNullable; } }
@@ -58,16 +60,33 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		}
 	}
 
-	public partial class EntityFields2
+	/// <summary>What the field sets of both templates share: the fields in index order, found by
+	/// index or by name, and the IsDirty / State flags.</summary>
+	[Serializable]
+	public abstract partial class EntityFieldsBase<TField> : IEntityFieldsCore
+		where TField : class, IEntityFieldCore
 	{
-		/// <summary>An empty resultset field list of amountFields slots.</summary>
-		public EntityFields2(int amountFields) : this(amountFields, null, null) { }
+		private TField[] _fields;
+		private bool _isDirty;
+		private EntityState _state = EntityState.New;
 
-		public IEntityField2 this[string name]
+		protected EntityFieldsBase(int amountFields)
+		{
+			_fields = new TField[amountFields];
+		}
+
+		public TField this[int index]
+		{
+			get { return _fields[index]; }
+			set { _fields[index] = value; }
+		}
+
+		/// <summary>The field of that name; null when there is none. Empty slots are skipped.</summary>
+		public TField this[string name]
 		{
 			get
 			{
-				foreach(IEntityField2 field in _fields)
+				foreach(TField field in _fields)
 				{
 					if(field != null && field.Name == name)
 					{
@@ -78,12 +97,42 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			}
 		}
 
-		public void DefineField(IEntityField2 field, int index)
-		{
-			_fields[index] = field;
-		}
-
 		IEntityFieldCore IEntityFieldsCore.this[int index] { get { return _fields[index]; } }
 		IEntityFieldCore IEntityFieldsCore.this[string name] { get { return this[name]; } }
+
+		public int Count { get { return _fields.Length; } }
+
+		public bool IsDirty
+		{
+			get { return _isDirty; }
+			set { _isDirty = value; }
+		}
+
+		public EntityState State
+		{
+			get { return _state; }
+			set { _state = value; }
+		}
+
+		public IEnumerator<IEntityFieldCore> GetEnumerator()
+		{
+			return ((IEnumerable<IEntityFieldCore>)_fields).GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
+		}
+	}
+
+	public partial class EntityFields2
+	{
+		/// <summary>An empty resultset field list of amountFields slots.</summary>
+		public EntityFields2(int amountFields) : this(amountFields, null, null) { }
+
+		public void DefineField(IEntityField2 field, int index)
+		{
+			this[index] = field;
+		}
 	}
 }

@@ -29,83 +29,35 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	/// <summary>A named property of an entity used as a field. It is in no entity's field set: its
 	/// FieldIndex is -1 and its value is what it was last given.</summary>
 	[Serializable]
-	public partial class EntityProperty : IEntityFieldCore
+	public partial class EntityProperty : EntityFieldBase
 	{
-		private string _name;
-		// A Type does not serialize; its name does.
-		[NonSerialized]
-		private Type _dataType;
-		private string _dataTypeName;
-		private object _currentValue;
-		private bool _isChanged;
-
 		public EntityProperty(string propertyName) : this(propertyName, typeof(object)) { }
 
 		public EntityProperty(PropertyDescriptor descriptor) : this(descriptor.Name, descriptor.PropertyType) { }
 
+		// Read-only, nullable, of no entity and at no index.
 		private EntityProperty(string propertyName, Type dataType)
+			: base(new FieldInfo(propertyName, string.Empty, dataType, false, false, true, true, -1, 0, 0, 0))
 		{
-			_name = propertyName;
-			_dataType = dataType;
-			_dataTypeName = dataType.AssemblyQualifiedName;
 		}
 
-		public string Name { get { return _name; } }
-		public string ContainingObjectName { get { return string.Empty; } }
-		public string ActualContainingObjectName { get { return string.Empty; } }
-		public Type DataType { get { return _dataType ?? (_dataType = Type.GetType(_dataTypeName)); } }
-		public bool IsPrimaryKey { get { return false; } }
-		public bool IsForeignKey { get { return false; } }
-		public bool IsReadOnly { get { return true; } }
-		public bool IsNullable { get { return true; } }
-		public int FieldIndex { get { return -1; } }
-		public int MaxLength { get { return 0; } }
-		public byte Scale { get { return 0; } }
-		public byte Precision { get { return 0; } }
-		public string Alias { get { return _name; } }
-		public string ObjectAlias { get { return string.Empty; } }
-		public bool ActAsDerivedTableField { get { return false; } }
-		public bool IsInMultiTargetEntity { get { return false; } }
-		public AggregateFunction AggregateFunctionToApply { get { return AggregateFunction.None; } }
-
-		public object CurrentValue
+		/// <summary>Whether the value is null; setting it true clears the value.</summary>
+		public override bool IsNull
 		{
-			get { return _currentValue; }
-			set
-			{
-				_currentValue = value;
-				_isChanged = true;
-			}
-		}
-
-		public object DbValue { get { return null; } }
-
-		public bool IsChanged
-		{
-			get { return _isChanged; }
-			set { _isChanged = value; }
-		}
-
-		public bool IsNull
-		{
-			get { return _currentValue == null; }
+			get { return CurrentValue == null; }
 			set
 			{
 				if(value)
 				{
-					_currentValue = null;
+					ForcedCurrentValueWrite(null, null);
 				}
 			}
 		}
 
-		public void ForcedCurrentValueWrite(object value, object dbValue)
+		/// <summary>Writes the value alone: a property holds no database value, so DbValue stays null.</summary>
+		public override void ForcedCurrentValueWrite(object value, object dbValue)
 		{
-			_currentValue = value;
-		}
-
-		public IEntityFieldCore Clone()
-		{
-			return (IEntityFieldCore)MemberwiseClone();
+			base.ForcedCurrentValueWrite(value, null);
 		}
 	}
 }

@@ -4,7 +4,6 @@
 // its field values and flags like the adapter template's EntityBase2; it is persisted by itself
 // (Refetch / Delete go to the store through the seams below).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -44,136 +43,28 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	}
 
 	[Serializable]
-	public partial class EntityField : IEntityField
+	public partial class EntityField : EntityFieldBase, IEntityField
 	{
-		private IFieldInfo _fieldInfo;
 		private IFieldPersistenceInfo _persistenceInfo;
-		private object _currentValue;
-		private object _dbValue;
-		private bool _isChanged;
-		private bool _isNull = true;
 
-		public EntityField(IFieldInfo fieldInfo, IFieldPersistenceInfo persistenceInfo)
+		public EntityField(IFieldInfo fieldInfo, IFieldPersistenceInfo persistenceInfo) : base(fieldInfo)
 		{
-			_fieldInfo = fieldInfo;
 			_persistenceInfo = persistenceInfo;
 		}
 
-		public string Name { get { return _fieldInfo.Name; } }
-		public string ContainingObjectName { get { return _fieldInfo.ContainingObjectName; } }
-		public string ActualContainingObjectName { get { return _fieldInfo.ContainingObjectName; } }
-		public int FieldIndex { get { return _fieldInfo.FieldIndex; } }
-		public Type DataType { get { return _fieldInfo.DataType; } }
-		public Type ActualDotNetType { get { return _fieldInfo.DataType; } }
-		public bool IsPrimaryKey { get { return _fieldInfo.IsPrimaryKey; } }
-		public bool IsForeignKey { get { return _fieldInfo.IsForeignKey; } }
-		public bool IsReadOnly { get { return _fieldInfo.IsReadOnly; } }
-		public bool IsNullable { get { return _fieldInfo.IsNullable; } }
-		public int MaxLength { get { return _fieldInfo.MaxLength; } }
-		public byte Scale { get { return _fieldInfo.Scale; } }
-		public byte Precision { get { return _fieldInfo.Precision; } }
-		public string Alias { get { return _fieldInfo.Name; } }
-		public string ObjectAlias { get { return string.Empty; } }
-		public bool ActAsDerivedTableField { get { return false; } }
-		public bool IsInMultiTargetEntity { get { return false; } }
-		public AggregateFunction AggregateFunctionToApply { get { return AggregateFunction.None; } }
-
-		public object CurrentValue
-		{
-			get { return _currentValue; }
-			set
-			{
-				_currentValue = value;
-				_isChanged = true;
-			}
-		}
-
-		public object DbValue { get { return _dbValue; } }
-
-		public bool IsChanged
-		{
-			get { return _isChanged; }
-			set { _isChanged = value; }
-		}
-
-		public bool IsNull
-		{
-			get { return _isNull; }
-			set { _isNull = value; }
-		}
-
-		public void ForcedCurrentValueWrite(object value, object dbValue)
-		{
-			_currentValue = value;
-			_dbValue = dbValue;
-			_isNull = (dbValue == null);
-		}
-
-		public IEntityFieldCore Clone()
-		{
-			return (IEntityFieldCore)MemberwiseClone();
-		}
+		public Type ActualDotNetType { get { return DataType; } }
 	}
 
 	[Serializable]
-	public partial class EntityFields : IEntityFields
+	public partial class EntityFields : EntityFieldsBase<IEntityField>, IEntityFields
 	{
-		private IEntityField[] _fields;
-		private bool _isDirty;
-		private EntityState _state = EntityState.New;
-
 		/// <summary>A field set with one new field per info, in field index order.</summary>
-		public EntityFields(IList<IFieldInfo> fieldInfos)
+		public EntityFields(IList<IFieldInfo> fieldInfos) : base(fieldInfos.Count)
 		{
-			_fields = new IEntityField[fieldInfos.Count];
 			foreach(IFieldInfo info in fieldInfos)
 			{
-				_fields[info.FieldIndex] = new EntityField(info, null);
+				this[info.FieldIndex] = new EntityField(info, null);
 			}
-		}
-
-		public IEntityField this[int index] { get { return _fields[index]; } }
-
-		public IEntityField this[string name]
-		{
-			get
-			{
-				foreach(IEntityField field in _fields)
-				{
-					if(field.Name == name)
-					{
-						return field;
-					}
-				}
-				return null;
-			}
-		}
-
-		IEntityFieldCore IEntityFieldsCore.this[int index] { get { return _fields[index]; } }
-		IEntityFieldCore IEntityFieldsCore.this[string name] { get { return this[name]; } }
-
-		public int Count { get { return _fields.Length; } }
-
-		public bool IsDirty
-		{
-			get { return _isDirty; }
-			set { _isDirty = value; }
-		}
-
-		public EntityState State
-		{
-			get { return _state; }
-			set { _state = value; }
-		}
-
-		public IEnumerator<IEntityFieldCore> GetEnumerator()
-		{
-			return ((IEnumerable<IEntityFieldCore>)_fields).GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 
