@@ -43,8 +43,9 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		void CreateProjection(List<IEntityPropertyProjector> projectors, DataTable destination);
 	}
 
-	/// <summary>The view's entity list, kept in step with the collection; both view classes use it.</summary>
-	internal sealed class ViewCore<TEntity>
+	/// <summary>What both view classes share: the view's entity list, kept in step with the collection,
+	/// its filter, sorter and change action, and reading it.</summary>
+	public abstract partial class EntityViewBase<TEntity> : IEnumerable<TEntity>
 		where TEntity : class, IEntityCore
 	{
 		private readonly CollectionCore<TEntity> _collection;
@@ -53,7 +54,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		private IPredicate _filter;
 		private PostCollectionChangeAction _dataChangeAction;
 
-		internal ViewCore(CollectionCore<TEntity> collection)
+		protected EntityViewBase(CollectionCore<TEntity> collection)
 		{
 			_collection = collection;
 			_items = new List<TEntity>(collection);
@@ -64,23 +65,26 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
 		internal CollectionCore<TEntity> Collection { get { return _collection; } }
 
-		internal ISortExpression Sorter
+		public ISortExpression Sorter
 		{
 			get { return _sorter; }
 			set { _sorter = value; Apply(); }
 		}
 
-		internal IPredicate Filter
+		public IPredicate Filter
 		{
 			get { return _filter; }
 			set { _filter = value; Apply(); }
 		}
 
-		internal PostCollectionChangeAction DataChangeAction
+		public PostCollectionChangeAction DataChangeAction
 		{
 			get { return _dataChangeAction; }
 			set { _dataChangeAction = value; }
 		}
+
+		public int Count { get { return Items.Count; } }
+		public TEntity this[int index] { get { return Items[index]; } }
 
 		/// <summary>The entities in view order.</summary>
 		internal List<TEntity> Items
@@ -123,55 +127,15 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			_items.Clear();
 		}
 
-		internal IEnumerator<TEntity> GetEnumerator()
-		{
-			// A snapshot: callers may change the entities (and so the order) while enumerating.
-			return new List<TEntity>(Items).GetEnumerator();
-		}
-	}
-
-	/// <summary>A view over a self-servicing collection.</summary>
-	public partial class EntityView<TEntity> : IEntityView, IEnumerable<TEntity>
-		where TEntity : EntityBase
-	{
-		private readonly ViewCore<TEntity> _core;
-
-		public EntityView(EntityCollectionBase<TEntity> relatedCollection)
-		{
-			_core = new ViewCore<TEntity>(relatedCollection);
-		}
-
-		public IEntityCollection RelatedCollection { get { return (IEntityCollection)_core.Collection; } }
-		public ISortExpression Sorter { get { return _core.Sorter; } set { _core.Sorter = value; } }
-		public IPredicate Filter { get { return _core.Filter; } set { _core.Filter = value; } }
-		public PostCollectionChangeAction DataChangeAction { get { return _core.DataChangeAction; } set { _core.DataChangeAction = value; } }
-		public int Count { get { return _core.Items.Count; } }
-		public TEntity this[int index] { get { return _core.Items[index]; } }
-		IEntity IEntityView.this[int index] { get { return this[index]; } }
-
-		public int IndexOf(IEntity entity)
-		{
-			return _core.Items.IndexOf(entity as TEntity);
-		}
-
-		public IEntityCollection ToEntityCollection()
-		{
-			IEntityCollection toReturn = RelatedCollection.EntityFactoryToUse.CreateEntityCollection();
-			foreach(TEntity entity in _core.Items)
-			{
-				toReturn.Add(entity);
-			}
-			return toReturn;
-		}
-
 		public void CreateProjection(List<IEntityPropertyProjector> projectors, DataTable destination)
 		{
-			EntityPropertyProjector.Project(_core.Items, projectors, destination);
+			EntityPropertyProjector.Project(Items, projectors, destination);
 		}
 
 		public IEnumerator<TEntity> GetEnumerator()
 		{
-			return _core.GetEnumerator();
+			// A snapshot: callers may change the entities (and so the order) while enumerating.
+			return new List<TEntity>(Items).GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
@@ -180,28 +144,47 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		}
 	}
 
-	/// <summary>A view over an adapter-template collection.</summary>
-	public partial class EntityView2<TEntity> : IEntityView2, IEnumerable<TEntity>
-		where TEntity : EntityBase2
+	/// <summary>A view over a self-servicing collection.</summary>
+	public partial class EntityView<TEntity> : EntityViewBase<TEntity>, IEntityView
+		where TEntity : EntityBase
 	{
-		private readonly ViewCore<TEntity> _core;
-
-		public EntityView2(EntityCollectionBase2<TEntity> relatedCollection)
+		public EntityView(EntityCollectionBase<TEntity> relatedCollection) : base(relatedCollection)
 		{
-			_core = new ViewCore<TEntity>(relatedCollection);
 		}
 
-		public IEntityCollection2 RelatedCollection { get { return (IEntityCollection2)_core.Collection; } }
-		public ISortExpression Sorter { get { return _core.Sorter; } set { _core.Sorter = value; } }
-		public IPredicate Filter { get { return _core.Filter; } set { _core.Filter = value; } }
-		public PostCollectionChangeAction DataChangeAction { get { return _core.DataChangeAction; } set { _core.DataChangeAction = value; } }
-		public int Count { get { return _core.Items.Count; } }
-		public TEntity this[int index] { get { return _core.Items[index]; } }
+		public IEntityCollection RelatedCollection { get { return (IEntityCollection)Collection; } }
+		IEntity IEntityView.this[int index] { get { return this[index]; } }
+
+		public int IndexOf(IEntity entity)
+		{
+			return Items.IndexOf(entity as TEntity);
+		}
+
+		public IEntityCollection ToEntityCollection()
+		{
+			IEntityCollection toReturn = RelatedCollection.EntityFactoryToUse.CreateEntityCollection();
+			foreach(TEntity entity in Items)
+			{
+				toReturn.Add(entity);
+			}
+			return toReturn;
+		}
+	}
+
+	/// <summary>A view over an adapter-template collection.</summary>
+	public partial class EntityView2<TEntity> : EntityViewBase<TEntity>, IEntityView2
+		where TEntity : EntityBase2
+	{
+		public EntityView2(EntityCollectionBase2<TEntity> relatedCollection) : base(relatedCollection)
+		{
+		}
+
+		public IEntityCollection2 RelatedCollection { get { return (IEntityCollection2)Collection; } }
 		IEntity2 IEntityView2.this[int index] { get { return this[index]; } }
 
 		public int IndexOf(IEntity2 entity)
 		{
-			return _core.Items.IndexOf(entity as TEntity);
+			return Items.IndexOf(entity as TEntity);
 		}
 
 		/// <summary>The new collection comes from the related collection's factory, or, without one,
@@ -212,26 +195,11 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			IEntityCollection2 toReturn = related.EntityFactoryToUse != null
 				? related.EntityFactoryToUse.CreateEntityCollection()
 				: (IEntityCollection2)Activator.CreateInstance(related.GetType());
-			foreach(TEntity entity in _core.Items)
+			foreach(TEntity entity in Items)
 			{
 				toReturn.Add(entity);
 			}
 			return toReturn;
-		}
-
-		public void CreateProjection(List<IEntityPropertyProjector> projectors, DataTable destination)
-		{
-			EntityPropertyProjector.Project(_core.Items, projectors, destination);
-		}
-
-		public IEnumerator<TEntity> GetEnumerator()
-		{
-			return _core.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 }
