@@ -123,18 +123,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			{
 				return;
 			}
-			IEntityCollection2 collection = other.GetMemberEntityCollection(opposite.MappedFieldName);
-			if(collection != null)
-			{
-				if(IndexOfInstance(collection, this) < 0)
-				{
-					collection.Add(this);
-				}
-			}
-			else
-			{
-				other.SetRelatedEntityNavigator(this, opposite.MappedFieldName);
-			}
+			other.AddToNavigator(this, opposite.MappedFieldName);
 		}
 
 		private void DetachFromOtherEnd(EntityBase2 other, IEntityRelation relation)
@@ -144,18 +133,38 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			{
 				return;
 			}
-			IEntityCollection2 collection = other.GetMemberEntityCollection(opposite.MappedFieldName);
+			other.RemoveFromNavigator(this, opposite.MappedFieldName);
+		}
+
+		// The work of SetRelatedEntity / UnsetRelatedEntity, kept out of them so that syncing the other
+		// end does not go through a subclass's override of those.
+		private void AddToNavigator(IEntity2 relatedEntity, string navigatorName)
+		{
+			IEntityCollection2 collection = GetMemberEntityCollection(navigatorName);
+			if(collection == null)
+			{
+				SetRelatedEntityNavigator(relatedEntity, navigatorName);
+			}
+			else if(IndexOfInstance(collection, relatedEntity) < 0)
+			{
+				collection.Add(relatedEntity);
+			}
+		}
+
+		private void RemoveFromNavigator(IEntity2 relatedEntity, string navigatorName)
+		{
+			IEntityCollection2 collection = GetMemberEntityCollection(navigatorName);
 			if(collection != null)
 			{
-				int index = IndexOfInstance(collection, this);
+				int index = IndexOfInstance(collection, relatedEntity);
 				if(index >= 0)
 				{
 					collection.RemoveAt(index);
 				}
 			}
-			else if(Object.ReferenceEquals(other.GetRelatedEntity(opposite.MappedFieldName), this))
+			else if(Object.ReferenceEquals(GetRelatedEntity(navigatorName), relatedEntity))
 			{
-				other.SetRelatedEntityNavigator(null, opposite.MappedFieldName);
+				SetRelatedEntityNavigator(null, navigatorName);
 			}
 		}
 
@@ -248,33 +257,13 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		/// <summary>Adds the entity to the member collection of that name, or sets that navigator to it.</summary>
 		public virtual void SetRelatedEntity(IEntity2 relatedEntity, string fieldName)
 		{
-			IEntityCollection2 collection = GetMemberEntityCollection(fieldName);
-			if(collection == null)
-			{
-				SetRelatedEntityNavigator(relatedEntity, fieldName);
-			}
-			else if(IndexOfInstance(collection, relatedEntity) < 0)
-			{
-				collection.Add(relatedEntity);
-			}
+			AddToNavigator(relatedEntity, fieldName);
 		}
 
 		/// <summary>Takes the entity out of the member collection of that name, or clears that navigator when it points to it.</summary>
 		public virtual void UnsetRelatedEntity(IEntity2 relatedEntity, string fieldName, bool signalRelatedEntityManyToOne)
 		{
-			IEntityCollection2 collection = GetMemberEntityCollection(fieldName);
-			if(collection != null)
-			{
-				int index = IndexOfInstance(collection, relatedEntity);
-				if(index >= 0)
-				{
-					collection.RemoveAt(index);
-				}
-			}
-			else if(Object.ReferenceEquals(GetRelatedEntity(fieldName), relatedEntity))
-			{
-				SetRelatedEntityNavigator(null, fieldName);
-			}
+			RemoveFromNavigator(relatedEntity, fieldName);
 		}
 
 		public virtual RelationCollection GetRelationsForFieldOfType(string fieldName)
