@@ -90,21 +90,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		public virtual int LLBLGenProEntityTypeValue { get { return 0; } }
 
 		/// <summary>The fields flagged as primary key, in field order.</summary>
-		public virtual List<IEntityFieldCore> PrimaryKeyFields
-		{
-			get
-			{
-				List<IEntityFieldCore> toReturn = new List<IEntityFieldCore>();
-				foreach(IEntityField2 entityField in _fields)
-				{
-					if(entityField.IsPrimaryKey)
-					{
-						toReturn.Add(entityField);
-					}
-				}
-				return toReturn;
-			}
-		}
+		public virtual List<IEntityFieldCore> PrimaryKeyFields { get { return InMemoryStore.PrimaryKeyFieldsOf(this); } }
 
 		public virtual Dictionary<string, string> CustomPropertiesOfType { get { return new Dictionary<string, string>(); } }
 

@@ -199,6 +199,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			entity.Fields.State = state;
 		}
 
+		/// <summary>The entity's fields flagged as primary key, in field order; both entity base classes
+		/// answer PrimaryKeyFields with it.</summary>
 		internal static List<IEntityFieldCore> PrimaryKeyFieldsOf(IEntityCore entity)
 		{
 			List<IEntityFieldCore> toReturn = new List<IEntityFieldCore>();

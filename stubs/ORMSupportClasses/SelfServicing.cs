@@ -108,21 +108,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
 		public virtual int LLBLGenProEntityTypeValue { get { return 0; } }
 
-		public virtual List<IEntityFieldCore> PrimaryKeyFields
-		{
-			get
-			{
-				List<IEntityFieldCore> toReturn = new List<IEntityFieldCore>();
-				foreach(IEntityFieldCore entityField in _fields)
-				{
-					if(entityField.IsPrimaryKey)
-					{
-						toReturn.Add(entityField);
-					}
-				}
-				return toReturn;
-			}
-		}
+		public virtual List<IEntityFieldCore> PrimaryKeyFields { get { return InMemoryStore.PrimaryKeyFieldsOf(this); } }
 
 		public IEntityFactory GetEntityFactory()
 		{
