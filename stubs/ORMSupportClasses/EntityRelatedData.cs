@@ -193,15 +193,24 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			return null;
 		}
 
-		private void OnMemberCollectionEntityAdded(object sender, CollectionChangedEventArgs e)
+		/// <summary>The relation back from the entity added to or removed from a member collection; null
+		/// when sender is none of this entity's member collections, the entity is no EntityBase2, or it
+		/// has no navigator back.</summary>
+		private IEntityRelation GetOppositeOfMemberCollection(object sender, CollectionChangedEventArgs e, out EntityBase2 involved)
 		{
 			string navigatorName = GetNavigatorOfCollection(sender);
-			EntityBase2 added = e.InvolvedEntity as EntityBase2;
-			if(navigatorName == null || added == null)
+			involved = e.InvolvedEntity as EntityBase2;
+			if(navigatorName == null || involved == null)
 			{
-				return;
+				return null;
 			}
-			IEntityRelation opposite = GetOppositeRelation(added, GetRelationByNavigator(navigatorName));
+			return GetOppositeRelation(involved, GetRelationByNavigator(navigatorName));
+		}
+
+		private void OnMemberCollectionEntityAdded(object sender, CollectionChangedEventArgs e)
+		{
+			EntityBase2 added;
+			IEntityRelation opposite = GetOppositeOfMemberCollection(sender, e, out added);
 			if(opposite != null && added.GetMemberEntityCollection(opposite.MappedFieldName) == null)
 			{
 				added.SetRelatedEntityNavigator(this, opposite.MappedFieldName);
@@ -210,13 +219,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 
 		private void OnMemberCollectionEntityRemoved(object sender, CollectionChangedEventArgs e)
 		{
-			string navigatorName = GetNavigatorOfCollection(sender);
-			EntityBase2 removed = e.InvolvedEntity as EntityBase2;
-			if(navigatorName == null || removed == null)
-			{
-				return;
-			}
-			IEntityRelation opposite = GetOppositeRelation(removed, GetRelationByNavigator(navigatorName));
+			EntityBase2 removed;
+			IEntityRelation opposite = GetOppositeOfMemberCollection(sender, e, out removed);
 			if(opposite != null && Object.ReferenceEquals(removed.GetRelatedEntity(opposite.MappedFieldName), this))
 			{
 				removed.SetRelatedEntityNavigator(null, opposite.MappedFieldName);
