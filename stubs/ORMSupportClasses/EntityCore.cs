@@ -63,7 +63,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		public virtual IEntityFields2 Fields
 		{
 			get { return _fields; }
-			set { _fields = value; }
+			protected internal set { _fields = value; }
 		}
 
 		public virtual bool IsNew

@@ -61,6 +61,8 @@ namespace TorleVio.Tests.Export
 			Assert.AreEqual(order.Id, copy.Id);
 			Assert.AreEqual("O1", copy.Reference);
 			Assert.AreEqual(customer.Id, copy.CustomerId);
+			copy.Reference = "changed";
+			Assert.AreEqual("O1", order.Reference, "the copy has fields of its own");
 		}
 	}
 }
