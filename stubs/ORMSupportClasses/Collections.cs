@@ -221,14 +221,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			return new EntityView2<TEntity>(this);
 		}
 
-		/// <summary>A new entity from the factory, added to this collection.</summary>
-		public TEntity AddNew()
-		{
-			TEntity entity = (TEntity)_entityFactoryToUse.Create();
-			Add(entity);
-			return entity;
-		}
-
 		IEntity2 IEntityCollection2.this[int index] { get { return this[index]; } }
 		int IEntityCollection2.Add(IEntity2 entity) { return ((IList)this).Add(entity); }
 		bool IEntityCollection2.Remove(IEntity2 entity) { return Remove((TEntity)entity); }

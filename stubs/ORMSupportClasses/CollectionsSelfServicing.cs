@@ -67,14 +67,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			return new EntityView<TEntity>(this);
 		}
 
-		/// <summary>A new entity from the factory, added to this collection.</summary>
-		public TEntity AddNew()
-		{
-			TEntity entity = (TEntity)_entityFactoryToUse.Create();
-			Add(entity);
-			return entity;
-		}
-
 		public bool GetMulti(IPredicate selectFilter)
 		{
 			Clear();

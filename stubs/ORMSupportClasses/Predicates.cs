@@ -132,7 +132,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			Negate = negate;
 		}
 
-		public IEntityFieldCore FieldCore { get { return _field; } }
 		public ComparisonOperator Operator { get { return _operator; } }
 		public object Value { get { return _value; } }
 
@@ -207,8 +206,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			Negate = negate;
 		}
 
-		public IEntityFieldCore FieldCore { get { return _field; } }
-		public IEntityFieldCore SetFieldCore { get { return _setField; } }
 		public IPredicate Filter { get { return _filter; } }
 		public IRelationCollection Relations { get { return _relations; } }
 
@@ -262,7 +259,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		}
 
 		public IEntityFieldCore[] Fields { get { return _fields; } }
-		public string Pattern { get { return _pattern; } }
 
 		internal override bool InterpretCore(QueryRow row)
 		{

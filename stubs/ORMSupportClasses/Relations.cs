@@ -30,7 +30,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		object RightOperand { get; }
 		string AliasLeftOperand { get; }
 		string AliasRightOperand { get; }
-		IPredicate OnClause { get; }
 	}
 
 	[Serializable]
@@ -41,7 +40,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		private object _rightOperand;
 		private string _aliasLeftOperand;
 		private string _aliasRightOperand;
-		private IPredicate _onClause;
 
 		/// <summary>Sets up the relation; with no right operand it stands for a cross join of the left.</summary>
 		protected void InitClass(JoinHint joinType, string aliasLeftOperand, string aliasRightOperand, IPredicate onClause, object leftOperand, object rightOperand)
@@ -49,7 +47,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			_joinType = joinType;
 			_aliasLeftOperand = aliasLeftOperand;
 			_aliasRightOperand = aliasRightOperand;
-			_onClause = onClause;
 			_leftOperand = leftOperand;
 			_rightOperand = rightOperand;
 		}
@@ -61,6 +58,5 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		public object RightOperand { get { return _rightOperand; } }
 		public string AliasLeftOperand { get { return _aliasLeftOperand; } }
 		public string AliasRightOperand { get { return _aliasRightOperand; } }
-		public IPredicate OnClause { get { return _onClause; } }
 	}
 }

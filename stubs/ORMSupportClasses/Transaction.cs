@@ -36,7 +36,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		}
 
 		public string Name { get { return _name; } }
-		public IsolationLevel TransactionIsolationLevel { get { return _isolationLevel; } }
 
 		internal StoreTransaction Journal { get { return _journal; } }
 
