@@ -17,7 +17,6 @@ namespace SD.LLBLGen.Pro.LinqSupportClasses
 
 	public partial interface ILinqMetaData
 	{
-		IDataSource GetQueryableForEntity(int typeOfEntity);
 	}
 
 	public partial class DataSource2<TEntity> : IDataSource, IOrderedQueryable<TEntity>
@@ -38,7 +37,6 @@ namespace SD.LLBLGen.Pro.LinqSupportClasses
 			_query = ReadEntities().AsQueryable();
 		}
 
-		public IDataAccessAdapter AdapterToUse { get { return _adapter; } }
 
 		/// <summary>Seam for the adapter's entity store: LinqAdapter.cs implements this partial method
 		/// to hand over copies of the stored entities of TEntity.</summary>

@@ -39,7 +39,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			_alias = alias;
 		}
 
-		public IEntityFields2 ResultsetFields { get { return _resultsetFields; } }
 		public string Alias { get { return _alias; } }
 	}
 
@@ -57,7 +56,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 	{
 		IEntityFactory2 GetFactory(int entityTypeValue);
 		IEntityFactory2 GetFactory(Type typeOfEntity);
-		IEntityFields2 CreateResultsetFields(int numberOfFields);
 	}
 
 	/// <summary>Base of the generated element creators; the model supplies the factories.</summary>
