@@ -151,6 +151,8 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			}
 			field.CurrentValue = value;
 			_fields.IsDirty = true;
+			// The field's own change comes first, then that of a navigator the new key desyncs.
+			OnPropertyChanged(field.Name);
 			if(field.IsForeignKey && field.DataType == typeof(string))
 			{
 				PerformDesyncSetupFKFieldChange(fieldIndex);
@@ -159,7 +161,6 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			{
 				DesyncRelatedEntities(field);
 			}
-			OnPropertyChanged(field.Name);
 			return true;
 		}
 

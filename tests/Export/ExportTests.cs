@@ -58,6 +58,8 @@ namespace TorleVio.Tests.Export
 			}
 			Assert.AreEqual(2, ds.Tables["Orders"].Rows.Count);
 			Assert.AreEqual("C", ds.Tables["Orders"].Rows[1]["Customer_Name"]);
+			foreach (DataTable table in exporter.ExportAsDataSet("Empty", true).Tables)
+				Assert.AreEqual(0, table.Rows.Count, table.TableName);
 
 			string path = Path.GetTempFileName();
 			exporter.WriteXMLSchemaDefinition(path);

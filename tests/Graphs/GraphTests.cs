@@ -116,6 +116,26 @@ namespace TorleVio.Tests.Graphs
 		}
 
 		[TestMethod]
+		public void G1_FirstWriteWins_KeepsTheParentsOwnChange_AndAMovedLinesEdit()
+		{
+			CustomerEntity customer = Build();
+			IEntityGraph root = new GraphManager<GraphCache>(customer, GraphConcurrencyMode.AllowConflictsFirstWriteWins).RootGraph;
+			IEntityGraph child = root.OpenChildGraph();
+			CustomerEntity childCustomer = (CustomerEntity)child.RootEntity;
+			childCustomer.Orders[1].Reference = "F-2";
+			OrderLineEntity moved = childCustomer.Orders[0].OrderLines[1];
+			moved.Order = childCustomer.Orders[1];
+			moved.Quantity = 40;
+			customer.Name = "Acme First";
+			child.Close(GraphCloseMethod.Apply);
+
+			Assert.AreEqual("Acme First", customer.Name);
+			Assert.AreEqual("F-2", customer.Orders[1].Reference);
+			Assert.AreEqual("L1:1", Lines(customer.Orders[0]));
+			Assert.AreEqual("L3:3,L2:40", Lines(customer.Orders[1]));
+		}
+
+		[TestMethod]
 		public void G1_MergePoint_AttachesNewEntity_AndEachApplyTakesANewStartGraph()
 		{
 			CustomerEntity customer = Build();
@@ -171,6 +191,20 @@ namespace TorleVio.Tests.Graphs
 			Assert.IsTrue(root.isChildOf(customer, l9));
 			Assert.IsTrue(root.isParentOf(l9, customer));
 			Assert.IsFalse(root.isChildOf(o1, l9));
+		}
+
+		[TestMethod]
+		public void G2_ForeignKeySetDirectly_ReportsTheKeysOldAndNewValue()
+		{
+			CustomerEntity customer = Build();
+			OrderLineEntity line = customer.Orders[1].OrderLines[0];
+			GraphObserver observer = new GraphManager<GraphCache>(customer).RootGraph.GraphObserver;
+			GraphActionParentChangedArgs byId = null;
+			observer.ParentChanged += (s, e) => { if (e.ChangeMethod == LLBLGenCommon.EntityDataSourceSpecification.ByID) byId = e; };
+			line.OrderId = customer.Orders[0].Id;
+
+			Assert.AreEqual(customer.Orders[1].Id, byId.OldForeignKey.CurrentValue);
+			Assert.AreEqual(customer.Orders[0].Id, byId.ForeignKey.CurrentValue);
 		}
 
 		[TestMethod]

@@ -57,6 +57,27 @@ namespace TorleVio.Tests.History
 			Assert.IsTrue(GraphMerger.GraphsEqual(original, revised));
 		}
 
+		[TestMethod]
+		public void MergeKeepsTheFieldChangeOfAChildMovedToAnotherParent()
+		{
+			var customer = new CustomerEntity { Name = "C" };
+			var order1 = new OrderEntity { Reference = "A-1", Customer = customer };
+			var order2 = new OrderEntity { Reference = "A-2", Customer = customer };
+			var line = new OrderLineEntity { Product = "P", Quantity = 4, Order = order2 };
+			var original = new SilentEntityGraph(customer);
+			ISilentEntityGraph revised = original.Clone();
+			var revisedOrders = ((CustomerEntity)revised.RootEntity).Orders;
+			OrderLineEntity revisedLine = revisedOrders[1].OrderLines[0];
+			revisedLine.Order = revisedOrders[0];
+			revisedLine.Quantity = 40;
+
+			new GraphMerger().Merge(new GraphDiffAnalyzer(original, revised));
+
+			Assert.AreSame(order1, line.Order);
+			Assert.AreEqual(40, line.Quantity);
+			Assert.IsTrue(GraphMerger.GraphsEqual(original, revised));
+		}
+
 		/// <summary>A line whose revised copy has moved to the other order of its customer.</summary>
 		private static GraphDiffAnalyzer MovedLine(out OrderLineEntity line, out OrderEntity order2)
 		{

@@ -240,8 +240,10 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                         ISilentEntityGraph graphToDiffAgainst = GetGraphToDiffAgainst();
                         GraphDiffAnalyzer diff = new GraphDiffAnalyzer(graphToDiffAgainst, this);
 
+                        // Diffed against the start graph, the parent keeps its own changes and may
+                        // rightly differ from this graph after the merge.
                         GraphMerger merger = new GraphMerger();
-                        merger.Merge(this.ParentGraph, diff, true);
+                        merger.Merge(this.ParentGraph, diff, graphToDiffAgainst == ParentGraph);
                         break;
 
                     // Attaches the new root at the relation once. The type then switches to

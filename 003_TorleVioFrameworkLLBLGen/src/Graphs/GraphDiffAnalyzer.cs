@@ -387,6 +387,13 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                     myDifference = new GraphActionCollectionChangedArgs (myRevisedParentEntity, myParentRelation, myRevisedEntity, myRevisedCollection, LLBLGenCommon.SimpleAddRemoveType.Add);
                     AddDifferenceChildAdded(myParentEntity, myDifference);
 
+                    // An entity moved here from elsewhere in the graph keeps its own field changes;
+                    // its foreign keys follow the move.
+                    IGraphManagedEntity myMovedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInGraph(myRevisedEntity, myOriginalRootEntity, LLBLGenCommon.CloneMatchLevel.ClonedObjectID);
+                    if (myMovedEntity != null)
+                        foreach (IEntityFieldCore myOriginalField in myMovedEntity.Fields)
+                            if (!myOriginalField.IsForeignKey) DiffEntityField(myMovedEntity, myRevisedEntity, myOriginalField, LLBLGenCommon.GetEntityField(myRevisedEntity, myOriginalField.FieldIndex));
+
 
                 }
 

@@ -306,6 +306,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 }
                 // Perform the flattening
                 DataTable flatTable = Framework.Support.DataSetJoins.FlattenDataSet(flatDataSet, flatName, orderOfJoins);
+                if (ReturnEmptyDataTables) flatTable.Rows.Clear();
                 ds.Tables.Add(flatTable);
             }
             return ds;
