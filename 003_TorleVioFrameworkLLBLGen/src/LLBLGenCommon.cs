@@ -1286,11 +1286,11 @@ namespace TorleVio.Framework.LLBLGen
                 // inverse is looked up once for each relation.
                 IEntityRelation switchedPerspective = GetRelationSwitchedPerspective(r, myRootEntity);
                 IEntityCollectionCore childCollection = children[r];
-                // The loop runs over a disconnected copy because the live collection shrinks
-                // during the loop.
-                IEntityCollectionCore disconnectedTestCollection = GetEntityCollectionCoreDisconnected(childCollection);
                 if (childCollection != null)
                 {
+                    // The loop runs over a disconnected copy because the live collection shrinks
+                    // during the loop.
+                    IEntityCollectionCore disconnectedTestCollection = GetEntityCollectionCoreDisconnected(childCollection);
                     List<IEntityCore> newlyRemovedEntities = new List<IEntityCore>();
                     foreach (object e in (IEnumerable)disconnectedTestCollection)
                     {
@@ -1349,11 +1349,12 @@ namespace TorleVio.Framework.LLBLGen
         }
 
         /// <summary>
-        /// Foreign keys are kept, because false is passed for ClearForeignKeys.
+        /// Foreign keys are kept, because false is passed for ClearForeignKeys. The loop runs over a
+        /// disconnected copy, since a parent's own collection empties during it.
         /// </summary>
         public static void RemoveFromAllParents(IEntityCollectionCore myEntities, bool AlsoRemoveFromRemovedEntitesTracker)
         {
-            foreach (IEntityCore e in (IEnumerable)myEntities)
+            foreach (IEntityCore e in (IEnumerable)GetEntityCollectionCoreDisconnected(myEntities))
             {
                 RemoveFromAllParents(e, AlsoRemoveFromRemovedEntitesTracker, false);
             }
@@ -2326,15 +2327,18 @@ namespace TorleVio.Framework.LLBLGen
 
         /// <summary>
         /// Each entity is detached in memory first, then the whole collection is deleted in the
-        /// database unless the delete is in memory only.
+        /// database unless the delete is in memory only. Both run on a disconnected copy, in the
+        /// collection's transaction, since a parent's own collection empties as it is detached.
         /// </summary>
         public static void DeleteEntityCollection(IEntityCollection myCollection, bool argInMemoryDelete, IEntityCollectionCore CollectionToRemoveFrom)
         {
-            foreach (IEntityCore e in (IEnumerable)myCollection)
+            IEntityCollection myEntities = (IEntityCollection)GetEntityCollectionCoreDisconnected(myCollection);
+            ((ITransactionalElement)myEntities).Transaction = ((ITransactionalElement)myCollection).Transaction;
+            foreach (IEntityCore e in (IEnumerable)myEntities)
             {
                 DeleteEntityInMemory(e, CollectionToRemoveFrom);
             }
-            if (!argInMemoryDelete) myCollection.DeleteMulti();
+            if (!argInMemoryDelete) myEntities.DeleteMulti();
         }
 
         public static void DeleteEntityCollection(IEntityCollection2 myCollection, bool argInMemoryDelete, IDataAccessAdapter myAdapter)
@@ -2344,11 +2348,12 @@ namespace TorleVio.Framework.LLBLGen
 
         public static void DeleteEntityCollection(IEntityCollection2 myCollection, bool argInMemoryDelete, IDataAccessAdapter myAdapter, IEntityCollectionCore CollectionToRemoveFrom)
         {
-            foreach (IEntityCore e in (IEnumerable)myCollection)
+            IEntityCollection2 myEntities = (IEntityCollection2)GetEntityCollectionCoreDisconnected(myCollection);
+            foreach (IEntityCore e in (IEnumerable)myEntities)
             {
                 DeleteEntityInMemory(e, CollectionToRemoveFrom);
             }
-            if (!argInMemoryDelete) myAdapter.DeleteEntityCollection(myCollection);
+            if (!argInMemoryDelete) myAdapter.DeleteEntityCollection(myEntities);
         }
 
         public static IUnitOfWorkContainer CreateUnitOfWorkContainer(Type TEntity)

@@ -154,6 +154,21 @@ namespace TorleVio.Tests.Common
 		}
 
 		[TestMethod]
+		public void EditRelations_SkipsAHiddenNavigator_AndDetachesAParentsOwnCollection()
+		{
+			EntityClasses.CustomerEntity hidden = new EntityClasses.CustomerEntity();
+			new OrderEntity { Customer = hidden };
+			L.RemoveAllChildren(hidden);
+			Assert.AreEqual(0, hidden.Orders.Count);
+
+			CustomerEntity c = Graph(out OrderEntity o1, out OrderEntity o2, out OrderLineEntity line);
+			L.RemoveFromAllParents(c.Orders);
+			Assert.AreEqual(0, c.Orders.Count);
+			Assert.IsNull(o1.Customer);
+			Assert.IsNull(o2.Customer);
+		}
+
+		[TestMethod]
 		public void DeleteEntity_DetachesInMemoryAndDeletesThroughTheAdapter()
 		{
 			CustomerEntity c = Graph(out OrderEntity o1, out OrderEntity o2, out OrderLineEntity line);
@@ -164,7 +179,7 @@ namespace TorleVio.Tests.Common
 			Assert.IsTrue(adapter.FetchEntity(new OrderEntity { Id = o2.Id }, null));
 			L.DeleteEntity(o2, false, adapter);
 			Assert.IsFalse(adapter.FetchEntity(new OrderEntity { Id = o2.Id }, null));
-			L.DeleteEntityCollection((IEntityCollection2)L.CreateEntityCollectionCore((IEntityCollectionCore)o1.OrderLines, true), false, adapter);
+			L.DeleteEntityCollection(o1.OrderLines, false, adapter);
 			Assert.AreEqual(0, o1.OrderLines.Count);
 			Assert.IsFalse(adapter.FetchEntity(new OrderLineEntity { Id = line.Id }, null));
 
@@ -265,5 +280,27 @@ namespace TorleVio.Tests.Common
 			Assert.AreEqual(3, c.Orders.Count);
 			Assert.IsTrue(L.isNULLEntity(L.CreateNullEntity<NoteEntity>(new NoteCollection())));
 		}
+	}
+}
+
+namespace TorleVio.Tests.Common.EntityClasses
+{
+	/// <summary>A customer with a second one-to-many relation to orders, whose navigator is hidden. It
+	/// and its order take their bases' names in an EntityClasses namespace, as relations find their
+	/// entities by type name there.</summary>
+	[Serializable]
+	public class CustomerEntity : Entities.EntityClasses.CustomerEntity
+	{
+		public override List<IEntityRelation> GetAllRelations()
+		{
+			EntityRelation hidden = new EntityRelation(RelationType.OneToMany, "", true);
+			hidden.AddEntityFieldPair(FieldInfoProvider.Field("CustomerEntity", "Id"), FieldInfoProvider.Field("OrderEntity", "CustomerId"));
+			return new List<IEntityRelation> { hidden, EntityRelations.CustomerOrders };
+		}
+	}
+
+	[Serializable]
+	public class OrderEntity : Entities.EntityClasses.OrderEntity
+	{
 	}
 }

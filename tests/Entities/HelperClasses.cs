@@ -24,6 +24,8 @@ namespace TorleVio.Tests.Entities.HelperClasses
 			AddElementFieldInfo("OrderLineEntity", "OrderId", typeof(Guid), false, true, false, true, 1, 0, 0, 0);
 			AddElementFieldInfo("OrderLineEntity", "Product", typeof(string), false, false, false, true, 2, 50, 0, 0);
 			AddElementFieldInfo("OrderLineEntity", "Quantity", typeof(int), false, false, false, false, 3, 0, 0, 10);
+			AddElementFieldInfo("WeightedLineEntity", "Id", typeof(Guid), true, false, false, false, 0, 0, 0, 0);
+			AddElementFieldInfo("WeightedLineEntity", "Weight", typeof(double), false, false, false, true, 1, 0, 0, 0);
 			ConstructElementFieldStructures(null);
 		}
 

@@ -1,6 +1,7 @@
 // Caller entities for the helper tests: an adapter order line that is ISortable (its Quantity is its
 // position) and ICalculatedFields (calculated Label), with its helper fields class; and a small
-// self-servicing ISortable entity with a short Rank field, its factory and collection.
+// self-servicing ISortable entity with a short Rank field, its factory and collection; and an adapter
+// ISortable entity with a double Weight field.
 using System;
 using System.Runtime.Serialization;
 using SD.LLBLGen.Pro.ORMSupportClasses;
@@ -23,6 +24,16 @@ namespace TorleVio.Tests.Helpers.EntityClasses
 		public IEntityFieldCore SortOrder { get { return Fields["Quantity"]; } }
 		public ICalculatedFieldsContainer GetCalculatedFieldsContainer() { return new CalculatedFieldsContainer<RankedLineEntity>(this); }
 		protected override IEntityFactory2 CreateEntityFactory() { return new EntityFactory<RankedLineEntity>(); }
+	}
+
+	[Serializable]
+	public class WeightedLineEntity : CommonEntityBase, ISortable
+	{
+		public WeightedLineEntity() : base("WeightedLineEntity") { }
+
+		public double? Weight { get { return (double?)GetValue(1, false); } set { SetValue(1, value); } }
+		public IEntityFieldCore SortOrder { get { return Fields["Weight"]; } }
+		protected override IEntityFactory2 CreateEntityFactory() { return new EntityFactory<WeightedLineEntity>(); }
 	}
 
 	[Serializable]

@@ -45,6 +45,18 @@ namespace TorleVio.Tests.Helpers
 			CollectionAssert.AreEqual(new[] { 1, 2, 3 }, view.Select(e => e.Quantity).ToList());
 		}
 
+		// A10 on a double sort field: numbered and moved as an int field would be.
+		[TestMethod]
+		public void SortableManager_DoubleField()
+		{
+			WeightedLineEntity a = new WeightedLineEntity { Weight = 0.5 }, b = new WeightedLineEntity { Weight = 0.7 };
+			EntityCollection<WeightedLineEntity> lines = new EntityCollection<WeightedLineEntity>(new EntityFactory<WeightedLineEntity>());
+			lines.Add(b); lines.Add(a);
+			SortableManager<WeightedLineEntity> manager = new SortableManager<WeightedLineEntity>((EntityViewContainer<WeightedLineEntity>)LLBLGenCommon.CreateSortedEntityViewContainer(lines));
+			manager.MoveUp(b);
+			CollectionAssert.AreEqual(new double?[] { 0, 1 }, new[] { b.Weight, a.Weight });
+		}
+
 		// A10 on the self-servicing template: descending view; a short sort field.
 		[TestMethod]
 		public void SortableManager_SelfServicingShortField()

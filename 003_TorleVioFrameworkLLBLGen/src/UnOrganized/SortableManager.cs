@@ -111,6 +111,8 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
             else if (ReferenceEquals(SortField.DataType, typeof(short))) return (short)myValue;
             else if (ReferenceEquals(SortField.DataType, typeof(Int32))) return myValue;
             else if (ReferenceEquals(SortField.DataType, typeof(long))) return (long)myValue;
+            else if (ReferenceEquals(SortField.DataType, typeof(double))) return (double)myValue;
+            else if (ReferenceEquals(SortField.DataType, typeof(float))) return (float)myValue;
             else throw new Exception("SortOrder's DataType not supported! (" + SortField.DataType.Name + ")");
         }
         /// <summary>
