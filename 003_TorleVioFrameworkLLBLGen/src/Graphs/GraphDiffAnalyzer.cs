@@ -44,6 +44,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             // revised graph's own RootEntity reference is not used directly. The original root itself
             // counts as well, for a revised graph that shares it (a merge point after its first Apply).
             myRevisedRootEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInGraph(myOriginalRootEntity, myRevisedGraph.RootEntity, LLBLGenCommon.CloneMatchLevel.ClonedObjectID | LLBLGenCommon.CloneMatchLevel.SameInstanceOnly);
+            // The original graph's lookup cache, built once here, finds an entity that moved
+            // within the graph by its ObjectID (see DiffCollection).
+            ((ISilentEntityGraphInternal)myOriginalGraph).BuildLookupCache();
             // Fields, parents and children are diffed before pending deletes. DiffDeletes reads
             // only the revised graph's delete list and does not depend on the tree walk.
             DiffEntity(myOriginalRootEntity, myRevisedRootEntity, null, null);
@@ -389,8 +392,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
                     // An entity moved here from elsewhere in the graph keeps its own field changes;
                     // its foreign keys follow the move.
-                    IGraphManagedEntity myMovedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInGraph(myRevisedEntity, myOriginalRootEntity, LLBLGenCommon.CloneMatchLevel.ClonedObjectID);
-                    if (myMovedEntity != null)
+                    IGraphManagedEntity myMovedEntity;
+                    if (((ISilentEntityGraphInternal)myOriginalGraph).LookupCache.TryGetValue(myRevisedEntity.ObjectID, out myMovedEntity))
                         foreach (IEntityFieldCore myOriginalField in myMovedEntity.Fields)
                             if (!myOriginalField.IsForeignKey) DiffEntityField(myMovedEntity, myRevisedEntity, myOriginalField, LLBLGenCommon.GetEntityField(myRevisedEntity, myOriginalField.FieldIndex));
 
