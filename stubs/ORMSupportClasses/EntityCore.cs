@@ -151,15 +151,16 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 			}
 			field.CurrentValue = value;
 			_fields.IsDirty = true;
-			// The field's own change comes first, then that of a navigator the new key desyncs.
-			OnPropertyChanged(field.Name);
 			if(field.IsForeignKey && field.DataType == typeof(string))
 			{
 				PerformDesyncSetupFKFieldChange(fieldIndex);
 			}
-			if(field.IsForeignKey)
+			// A navigator the new key desyncs is dropped first; its change is raised after the field's own.
+			List<string> droppedNavigators = field.IsForeignKey ? DesyncRelatedEntities(field) : new List<string>();
+			OnPropertyChanged(field.Name);
+			foreach(string navigatorName in droppedNavigators)
 			{
-				DesyncRelatedEntities(field);
+				OnPropertyChanged(navigatorName);
 			}
 			return true;
 		}

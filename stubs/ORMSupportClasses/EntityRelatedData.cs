@@ -228,9 +228,10 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 		}
 
 		/// <summary>After a foreign key field changed: drops each navigator whose entity no longer
-		/// has the primary key the foreign key fields hold.</summary>
-		private void DesyncRelatedEntities(IEntityFieldCore foreignKeyField)
+		/// has the primary key the foreign key fields hold, and returns their names.</summary>
+		private List<string> DesyncRelatedEntities(IEntityFieldCore foreignKeyField)
 		{
+			List<string> dropped = new List<string>();
 			foreach(IEntityRelation relation in GetAllRelations())
 			{
 				IEntity2 related;
@@ -245,11 +246,12 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 					{
 						_relatedEntities.Remove(relation.MappedFieldName);
 						DetachFromOtherEnd((EntityBase2)related, relation);
-						OnPropertyChanged(relation.MappedFieldName);
+						dropped.Add(relation.MappedFieldName);
 						break;
 					}
 				}
 			}
+			return dropped;
 		}
 
 		#region Relation members generated code overrides or calls

@@ -175,10 +175,12 @@ namespace TorleVio.Tests.Saving
 			var o = new OrderEntity();
 			var parents = new List<string>();
 			var parentObserver = new ParentObserver(o, EntityRelations.OrderCustomer);
-			parentObserver.ParentChanged += e => parents.Add("changed " + e.ParentChangedMethod + " " + (e.NewParent == c));
+			parentObserver.ParentChanged += e => parents.Add("changed " + e.ParentChangedMethod + " " + (e.NewParent == null ? "none" : (e.NewParent == c).ToString()));
 			parentObserver.ParentLoaded += e => parents.Add("loaded");
 			o.Customer = c;
-			CollectionAssert.AreEqual(new[] { "changed ByID True", "loaded" }, parents);
+			// A key set directly drops the navigator before the key's change is raised.
+			o.CustomerId = Guid.NewGuid();
+			CollectionAssert.AreEqual(new[] { "changed ByID True", "loaded", "changed ByID none", "loaded" }, parents);
 		}
 
 		/// <summary>G9: the updater refreshes the ancestors' calculated fields when a value below them changes.</summary>
