@@ -156,7 +156,7 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
 				PerformDesyncSetupFKFieldChange(fieldIndex);
 			}
 			// A navigator the new key desyncs is dropped first; its change is raised after the field's own.
-			List<string> droppedNavigators = field.IsForeignKey ? DesyncRelatedEntities(field) : new List<string>();
+			IList<string> droppedNavigators = field.IsForeignKey ? DesyncRelatedEntities(field) : Array.Empty<string>();
 			OnPropertyChanged(field.Name);
 			foreach(string navigatorName in droppedNavigators)
 			{
