@@ -15,6 +15,8 @@ namespace TorleVio.Tests.Framework
         public int Size { get; set; }
         public string Code { get { return "C" + Size; } }
         public string Shout() { return Name.ToUpper(); }
+        public int Grow(int by = 1) { return Size + by; }
+        public void Clear() { Name = null; }
     }
 
     public class Person
@@ -67,6 +69,8 @@ namespace TorleVio.Tests.Framework
             Assert.AreEqual(7, values["Size"]);
             Assert.AreEqual("C7", values["Code"]);
             Assert.AreEqual("ABC", values["Shout"]);
+            Assert.AreEqual(8, values["Grow"]);
+            Assert.AreEqual("abc", sample.Name);
             Dictionary<string, string> strings = ReflectionHelper.GetAllReadableValues<string>(sample);
             Assert.IsFalse(strings.ContainsKey("Size"));
             Assert.AreEqual("C7", strings["Code"]);

@@ -50,7 +50,7 @@ namespace TorleVio.Tests.Framework
             Assert.AreEqual("s1", info.Session);
             CollectionAssert.AreEqual(new[] { "admin", "user" }, (System.Collections.ICollection)info.Roles);
 
-            string signed = "ann" + Guid.Empty + TestSecurityManager.Start + 15 + "127.0.0.1" + "admin" + "user";
+            string signed = "s1" + "ann" + Guid.Empty + TestSecurityManager.Start + 15 + "127.0.0.1" + "admin" + "user";
             using (var hmac = new HMACSHA256(TestSecurityManager.Key.ToByteArray()))
                 Assert.AreEqual(Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(signed))), info.Hash);
             Assert.AreNotEqual(info.Hash, manager.LogIn("bob", "pw").Hash);

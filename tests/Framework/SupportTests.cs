@@ -87,6 +87,7 @@ namespace TorleVio.Tests.Framework
         {
             Assert.IsTrue(CompareHelper.ObjectEquals(new[] { 1, 2 }, new[] { 1, 2 }));
             Assert.IsFalse(CompareHelper.ObjectEquals(new[] { 1, 2 }, new[] { 1, 3 }));
+            Assert.IsFalse(CompareHelper.ObjectEquals(new[] { 1 }, 1));
             Assert.IsFalse(CompareHelper.ObjectEquals(new object(), null));
             Assert.IsTrue(CompareHelper.ObjectEquals(null, null));
 
@@ -114,6 +115,16 @@ namespace TorleVio.Tests.Framework
             Events.RemoveEventHandler(ref myEvent, handler);
             myEvent(this, EventArgs.Empty);
             Assert.AreEqual(3, calls);
+
+            // Adds and removes from several threads at once lose no update.
+            EventHandler shared = null;
+            System.Threading.Tasks.Parallel.For(0, 4000, i =>
+            {
+                EventHandler own = (s, e) => calls += i;
+                Events.AddEventHandler(ref shared, own);
+                if (i % 2 == 0) Events.RemoveEventHandler(ref shared, own);
+            });
+            Assert.AreEqual(2000, shared.GetInvocationList().Length);
         }
 
         [TestMethod]

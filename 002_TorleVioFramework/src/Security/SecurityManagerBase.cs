@@ -32,6 +32,7 @@ namespace TorleVio.Framework.Security
             // Every session field is concatenated into one string so a change to any of them
             // alters the hash; the field order must stay fixed.
             var sb = new StringBuilder();
+            sb.Append(session);
             sb.Append(username);
             sb.Append(userGuid);
             // Appended with the current culture's default DateTime format, so the hash depends on

@@ -22,9 +22,9 @@ namespace TorleVio.Framework.Support {
                 return true;
             if (obj1Null && !obj2Null || !obj1Null && obj2Null)
                 return false;
-            // Only the first argument's type is checked; if it is an array and the second is not,
-            // the cast to Array throws InvalidCastException.
-            if (typeof(Array).IsAssignableFrom(Object1.GetType())) {
+            // Both must be arrays to be compared item by item; an array and a non-array go to
+            // Object.Equals, which finds them unequal.
+            if (typeof(Array).IsAssignableFrom(Object1.GetType()) && Object2 is Array) {
                 var array1 = (Array)Object1;
                 var array2 = (Array)Object2;
                 // Arrays are compared item by item, so two distinct arrays with equal contents
@@ -56,9 +56,8 @@ namespace TorleVio.Framework.Support {
             for (var i = 0; i < array1.Length; i++) {
                 var item1 = array1.GetValue(i);
                 var item2 = array2.GetValue(i);
-                // Nested arrays are compared by reference, not recursively, since Object.Equals is
-                // used rather than ObjectEquals.
-                if (!Object.Equals(item1, item2))
+                // ObjectEquals, so nested arrays are compared item by item too.
+                if (!ObjectEquals(item1, item2))
                     return false;
             }
             return true;

@@ -5,30 +5,30 @@ namespace TorleVio.Framework.Support
 {
     public class Events
     {
+        // One lock for every event, so the read, the combine and the write happen together.
+        private static readonly object SyncRoot = new object();
+
         //threadsafe event handling.
         public static void AddEventHandler<TEventArgs>(ref EventHandler<TEventArgs> myEvent, EventHandler<TEventArgs> myHandler) where TEventArgs : EventArgs
         {
-            // Delegates are immutable, so each Combine swaps in a new instance; the lock is taken
-            // on the old instance.
-            if (myEvent != null)
+            // Delegates are immutable, so each Combine swaps in a new instance.
+            lock (SyncRoot)
             {
-                // Callers that read myEvent at different moments can lock different objects, so
-                // the lock does not hold the whole read-modify-write together.
-                lock (myEvent)
+                if (myEvent != null)
                     myEvent = (EventHandler<TEventArgs>)Delegate.Combine(myEvent, myHandler);
+                else
+                    myEvent = myHandler;
             }
-            else
-                myEvent = myHandler;
         }
 
         //threadsafe event handling.
         public static void RemoveEventHandler<TEventArgs>(ref EventHandler<TEventArgs> myEvent, EventHandler<TEventArgs> myHandler) where TEventArgs : EventArgs
         {
-            if (myEvent != null)
+            lock (SyncRoot)
             {
                 // Delegate.Remove returns null when the last handler is removed, which sends the
                 // next Add through the null branch.
-                lock (myEvent)
+                if (myEvent != null)
                     myEvent = (EventHandler<TEventArgs>)Delegate.Remove(myEvent, myHandler);
             }
         }
@@ -36,21 +36,21 @@ namespace TorleVio.Framework.Support
         //threadsafe event handling.
         public static void AddEventHandler(ref EventHandler myEvent, EventHandler myHandler)
         {
-            if (myEvent != null)
+            lock (SyncRoot)
             {
-                lock (myEvent)
+                if (myEvent != null)
                     myEvent = (EventHandler)Delegate.Combine(myEvent, myHandler);
+                else
+                    myEvent = myHandler;
             }
-            else
-                myEvent = myHandler;
         }
 
         //threadsafe event handling.
         public static void RemoveEventHandler(ref EventHandler myEvent, EventHandler myHandler)
         {
-            if (myEvent != null)
+            lock (SyncRoot)
             {
-                lock (myEvent)
+                if (myEvent != null)
                     myEvent = (EventHandler)Delegate.Remove(myEvent, myHandler);
             }
         }

@@ -43,9 +43,8 @@ namespace TorleVio.Framework.Support.Refection {
             // the full assembly name.
             string[] split = typeAndAssemblyName.Split(new string[] { "," }, 2,
                                System.StringSplitOptions.RemoveEmptyEntries);
-            // Input without a comma yields one element, and split[1] throws
-            // IndexOutOfRangeException.
-            return GetObjectType(split[0], split[1]);
+            // Input without a comma names no assembly, so Type.GetType looks the type up.
+            return split.Length > 1 ? GetObjectType(split[0], split[1]) : Type.GetType(split[0]);
         }
 
         public static Type GetObjectType(string typeName, string assemblyName) {
@@ -378,9 +377,8 @@ namespace TorleVio.Framework.Support.Refection {
             myFieldInfoList.AddRange(myType.GetFields(DefaultFlags | BindingFlags.DeclaredOnly | BindingFlags.GetField));
             Type baseType = myType.BaseType;
             Type objectType = new object().GetType();
-            // Stops at System.Object; an interface type gets a null BaseType and the recursive
-            // call then throws.
-            if (!ReferenceEquals(baseType, objectType)) {
+            // Stops at System.Object, or at a null BaseType (System.Object itself, an interface).
+            if (baseType != null && !ReferenceEquals(baseType, objectType)) {
                 myFieldInfoList.AddRange(GetFields(baseType));
             }
             return myFieldInfoList;
@@ -458,14 +456,14 @@ namespace TorleVio.Framework.Support.Refection {
                 foreach (MethodInfo myMethod in myMethods) {
                     ParameterInfo[] myParams = myMethod.GetParameters();
                     // Treats a method whose first parameter is optional as callable with no
-                    // arguments; InvokeMember then fills in the default.
-                    if (myParams.Length == 0 || myParams[0].IsOptional) {
-                        // Calls every parameterless public method, including GetType and
-                        // GetHashCode; overloaded names can be ambiguous and throw.
-                        myValue = myType.InvokeMember(myMethod.Name, DefaultFlags | BindingFlags.InvokeMethod, null, myObject, null);
-                        // A method name already used as a key, or an overload, throws
-                        // ArgumentException.
-                        myDict.Add(myMethod.Name, myValue);
+                    // arguments; Type.Missing fills in each default. Void methods give no value
+                    // and run only for their effects, so they are not called.
+                    if ((myParams.Length == 0 || myParams[0].IsOptional) && myMethod.ReturnType != typeof(void)) {
+                        // Calls every public method that can go without arguments, including
+                        // GetType and GetHashCode; each overload is invoked as itself.
+                        myValue = myMethod.Invoke(myObject, Array.ConvertAll(myParams, p => Type.Missing));
+                        // Of overloads that share a name, the last one read keeps the key.
+                        myDict[myMethod.Name] = myValue;
                     }
                 }
             }
