@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using TorleVio.Framework.LLBLGen.Containers;
 
@@ -24,7 +25,8 @@ namespace TorleVio.Framework.LLBLGen
 
         /// <summary>
         /// Builds a key-only data set of the entities and repeatedly takes tables whose child
-        /// tables are all done; a cycle among tables makes the loop never end.
+        /// tables are all done. A table's relation to itself does not hold it back; when a cycle
+        /// among tables leaves none ready, the first remaining table is taken.
         /// </summary>
         public IList<IEntityCore> GetCommitOrder(IList<IEntityCore> entitiesToDelete)
         {
@@ -51,6 +53,7 @@ namespace TorleVio.Framework.LLBLGen
 
             while (CommittedTables.Count < dS.Tables.Count )
             {
+                int committedBefore = CommittedTables.Count;
                 bool flagCurrentTypeForCommit = false;
                 //Go through each table in the dataSource
                 foreach (System.Data.DataTable tbl in dS.Tables)
@@ -70,7 +73,7 @@ namespace TorleVio.Framework.LLBLGen
                                 System.Data.DataTable childTable  = rel.ChildTable;
 
                                 //if we have not committed the childTable....don't commit our datatable yet.
-                                if (!CommittedTables.Contains(childTable))  flagCurrentTypeForCommit = false;
+                                if (childTable != tbl && !CommittedTables.Contains(childTable))  flagCurrentTypeForCommit = false;
 
                             }
                         }
@@ -84,6 +87,14 @@ namespace TorleVio.Framework.LLBLGen
                             CommittedTables.Add(tbl);
                         }
                     }
+                }
+
+                // Tables that wait on each other in a cycle can never all be ready.
+                if (CommittedTables.Count == committedBefore)
+                {
+                    System.Data.DataTable firstLeft = dS.Tables.Cast<System.Data.DataTable>().First(t => !CommittedTables.Contains(t));
+                    CommitByEntityType(firstLeft.TableName);
+                    CommittedTables.Add(firstLeft);
                 }
             }
 

@@ -726,24 +726,27 @@ namespace TorleVio.Framework.LLBLGen
         public static IEntityCore CreateAuditCoreEntity(IEntityCore myEntity)
         {
             string myFieldName = null;
-            // The static cache is not locked, so concurrent first calls for the same type can race
-            // on Add.
-            if (!myAuditCoreEntityTypes.ContainsKey(myEntity.GetType()))
+            // The static cache is locked, so concurrent first calls for the same type look it up
+            // and fill it one at a time.
+            lock (myAuditCoreEntityTypes)
             {
-                foreach (IEntityRelation r in myEntity.GetAllRelations())
+                if (!myAuditCoreEntityTypes.ContainsKey(myEntity.GetType()))
                 {
-                    // Every matching relation is added. A second match for the same type would
-                    // make Add throw a duplicate-key exception.
-                    if (r.InheritanceInfoFkSideEntity.SuperTypeEntityName == "AuditCore")
+                    foreach (IEntityRelation r in myEntity.GetAllRelations())
                     {
-                        myFieldName = r.MappedFieldName;
-                        myAuditCoreEntityTypes.Add(myEntity.GetType(), myFieldName);
+                        // Every matching relation is added. A second match for the same type would
+                        // make Add throw a duplicate-key exception.
+                        if (r.InheritanceInfoFkSideEntity.SuperTypeEntityName == "AuditCore")
+                        {
+                            myFieldName = r.MappedFieldName;
+                            myAuditCoreEntityTypes.Add(myEntity.GetType(), myFieldName);
+                        }
                     }
                 }
-            }
-            else
-            {
-                myFieldName = myAuditCoreEntityTypes[myEntity.GetType()];
+                else
+                {
+                    myFieldName = myAuditCoreEntityTypes[myEntity.GetType()];
+                }
             }
 
             IEntityCore newEnt = null;
@@ -2398,7 +2401,9 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static void CascadeDeleteInMemory(IEntityCore myRootEntity, IEntityCollectionCore argParentEntityCollectionToRemoveFrom, bool AlsoRemoveFromRemovedEntitiesTrackers)
         {
-            Dictionary<IEntityRelation, IEntityCollectionCore> childRelations = GetChildEntities(myRootEntity, false, false);
+            // Only loaded children: with RequirePrefetch a self-servicing entity's children are
+            // read from its loaded data, so no getter loads them from the database.
+            Dictionary<IEntityRelation, IEntityCollectionCore> childRelations = GetChildEntities(myRootEntity, true, false);
             foreach (IEntityRelation r in childRelations.Keys)
             {
                 IEntityCollectionCore c = childRelations[r];

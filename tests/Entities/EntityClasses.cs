@@ -82,4 +82,22 @@ namespace TorleVio.Tests.Entities.EntityClasses
 		public override List<IEntityRelation> GetAllRelations() { return new List<IEntityRelation> { EntityRelations.OrderLineOrder }; }
 		protected override IEntityFactory2 CreateEntityFactory() { return new EntityFactory<OrderLineEntity>(); }
 	}
+
+	/// <summary>Refers to itself: a category's parent is another category.</summary>
+	[Serializable]
+	public class CategoryEntity : CommonEntityBase
+	{
+		public CategoryEntity() : base("CategoryEntity")
+		{
+			AddMemberEntityCollection("Children", new EntityCollection<CategoryEntity>(new EntityFactory<CategoryEntity>()));
+		}
+
+		protected CategoryEntity(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
+		public CategoryEntity Parent { get { return (CategoryEntity)GetRelatedEntity("Parent"); } set { SetRelatedEntityNavigator(value, "Parent"); } }
+		public EntityCollection<CategoryEntity> Children { get { return (EntityCollection<CategoryEntity>)GetMemberEntityCollection("Children"); } }
+
+		public override List<IEntityRelation> GetAllRelations() { return new List<IEntityRelation> { EntityRelations.CategoryChildren, EntityRelations.CategoryParent }; }
+		protected override IEntityFactory2 CreateEntityFactory() { return new EntityFactory<CategoryEntity>(); }
+	}
 }

@@ -24,6 +24,8 @@ namespace TorleVio.Tests.Entities.HelperClasses
 			AddElementFieldInfo("OrderLineEntity", "OrderId", typeof(Guid), false, true, false, true, 1, 0, 0, 0);
 			AddElementFieldInfo("OrderLineEntity", "Product", typeof(string), false, false, false, true, 2, 50, 0, 0);
 			AddElementFieldInfo("OrderLineEntity", "Quantity", typeof(int), false, false, false, false, 3, 0, 0, 10);
+			AddElementFieldInfo("CategoryEntity", "Id", typeof(Guid), true, false, false, false, 0, 0, 0, 0);
+			AddElementFieldInfo("CategoryEntity", "ParentId", typeof(Guid), false, true, false, true, 1, 0, 0, 0);
 			AddElementFieldInfo("WeightedLineEntity", "Id", typeof(Guid), true, false, false, false, 0, 0, 0, 0);
 			AddElementFieldInfo("WeightedLineEntity", "Weight", typeof(double), false, false, false, true, 1, 0, 0, 0);
 			ConstructElementFieldStructures(null);
@@ -42,6 +44,8 @@ namespace TorleVio.Tests.Entities.HelperClasses
 		public static readonly EntityRelation OrderCustomer = Relation(RelationType.ManyToOne, "Customer", false, "CustomerEntity", "OrderEntity", "CustomerId");
 		public static readonly EntityRelation OrderOrderLines = Relation(RelationType.OneToMany, "OrderLines", true, "OrderEntity", "OrderLineEntity", "OrderId");
 		public static readonly EntityRelation OrderLineOrder = Relation(RelationType.ManyToOne, "Order", false, "OrderEntity", "OrderLineEntity", "OrderId");
+		public static readonly EntityRelation CategoryChildren = Relation(RelationType.OneToMany, "Children", true, "CategoryEntity", "CategoryEntity", "ParentId");
+		public static readonly EntityRelation CategoryParent = Relation(RelationType.ManyToOne, "Parent", false, "CategoryEntity", "CategoryEntity", "ParentId");
 
 		private static EntityRelation Relation(RelationType type, string navigator, bool startIsPkSide, string pkEntity, string fkEntity, string fkField)
 		{

@@ -85,6 +85,10 @@ namespace TorleVio.Tests.Saving
 			Assert.IsTrue(new IEntityCore[] { c, o1, l1, added }.All(Stored));
 			Assert.IsFalse(Stored(o2) || Stored(l2));
 			CollectionAssert.AreEqual(new IEntityCore[] { l2, o2 }, new DeleteCommitOrder().GetCommitOrder(new List<IEntityCore> { o2, l2 }).ToList());
+			// A table that refers to itself does not wait for itself; its rows keep the given order.
+			var top = new CategoryEntity();
+			var sub = new CategoryEntity { Parent = top };
+			CollectionAssert.AreEqual(new IEntityCore[] { sub, top }, new DeleteCommitOrder().GetCommitOrder(new List<IEntityCore> { sub, top }).ToList());
 		}
 
 		/// <summary>A delete marked in a child graph reaches the root on Apply, which drops the entity from its graph in memory.</summary>

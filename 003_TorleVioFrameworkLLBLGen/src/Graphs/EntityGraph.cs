@@ -141,10 +141,12 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         private void CreateStartSavepoint()
         {
             ((ISilentEntityGraphInternal)RootEntity.EntityGraph).IsSavePointGraph = true;
+            CacheAdapterBase cacheAdapter = (TSavepointCacheAdapter)Activator.CreateInstance(typeof(TSavepointCacheAdapter));
+            // A savepoint that was never read is dropped before the next one takes its place.
+            if (_startGraph == null) cacheAdapter.RemoveCachedItem(StartGraphCacheKey.ToString());
             StartGraphCacheKey = Guid.NewGuid();
             IGraphManagedEntity SavepointEntity = (IGraphManagedEntity)TorleVio.Framework.Support.Serialization.CloneHelper.CloneObjectBinary(RootEntity);
 
-            CacheAdapterBase cacheAdapter = (TSavepointCacheAdapter)Activator.CreateInstance(typeof(TSavepointCacheAdapter));
             cacheAdapter.CacheObject(StartGraphCacheKey.ToString(), SavepointEntity);
             _startGraph = null;
         }
@@ -475,6 +477,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                     GraphObserver = null;
                     GraphHistory = null;
                     ParentGraph = null;
+                    // An unread savepoint leaves the cache with the graph.
+                    if (_startGraph == null) ((CacheAdapterBase)Activator.CreateInstance(typeof(TSavepointCacheAdapter))).RemoveCachedItem(StartGraphCacheKey.ToString());
                     StartGraph = null;
                 }
             }

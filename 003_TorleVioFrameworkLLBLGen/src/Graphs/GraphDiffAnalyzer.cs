@@ -382,9 +382,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
                 myRevisedEntity = (IGraphManagedEntity) myObject;
                 
-                // Additions are detected by ObjectID alone, which is a stricter test than the
-                // AnyMatch lookup used for removals.
-                if (!CollectionHelper.Contains(myOriginalCollection, myRevisedEntity.ObjectID))
+                // Additions use the same AnyMatch lookup as removals, so an entity paired with an
+                // original one above is not also reported as added.
+                if (LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myOriginalCollection, myRevisedEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch) == null)
                 {
 
                     myDifference = new GraphActionCollectionChangedArgs (myRevisedParentEntity, myParentRelation, myRevisedEntity, myRevisedCollection, LLBLGenCommon.SimpleAddRemoveType.Add);

@@ -586,8 +586,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 myTable.Rows.Clear();
                 // Calculated fields were left out of the projection for the placeholder entity,
                 // because they may read data it does not have. Here they are added back as plain
-                // string columns so the schema keeps them.
-                if (IncludeCalculatedFields)
+                // string columns so the schema keeps them, unless only key fields are exported.
+                if (IncludeCalculatedFields && !OnlyIncludeKeyFields)
                 {
                     AddCalculatedFieldsToDataTableWithNoData(myCollection, myTable);
                 }

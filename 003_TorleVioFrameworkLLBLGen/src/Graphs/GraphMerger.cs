@@ -437,7 +437,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             foreach (System.Data.DataTable t in MasterDataSet.Tables)
             {
                 rt = RevisedDataSet.Tables[t.TableName];
-                if (t.Rows.Count != rt.Rows.Count)
+                if (rt == null || t.Rows.Count != rt.Rows.Count)
                 {
                     return false;
                 }

@@ -248,17 +248,23 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             InitAdapter(ref adapter);
             // Keeps one connection open over both the fetch and the count query.
             adapter.KeepConnectionOpen = true;
-            adapter.FetchTypedView(typedView.GetFieldsInfo(), (DataTable)typedView, bucket, maxNumberOfRecords, sort, false, null, pageNumber, pageSize);
-            if (pageCount != -1)
+            try
             {
-                pageCount = adapter.GetDbCount(typedView.GetFieldsInfo(), bucket);
+                adapter.FetchTypedView(typedView.GetFieldsInfo(), (DataTable)typedView, bucket, maxNumberOfRecords, sort, false, null, pageNumber, pageSize);
+                if (pageCount != -1)
+                {
+                    pageCount = adapter.GetDbCount(typedView.GetFieldsInfo(), bucket);
+                }
             }
-            // Only an adapter created here is closed; a caller's adapter is left with
-            // KeepConnectionOpen set to true.
-            if (createdAdapter)
+            finally
             {
-                adapter.CloseConnection();
-                adapter.KeepConnectionOpen = false; 
+                // Only an adapter created here is closed, also when a query throws; a caller's
+                // adapter is left with KeepConnectionOpen set to true.
+                if (createdAdapter)
+                {
+                    adapter.CloseConnection();
+                    adapter.KeepConnectionOpen = false; 
+                }
             }
         }
 
@@ -273,15 +279,21 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             bool madeAdapter = (null == adapter);
             InitAdapter(ref adapter);
             adapter.KeepConnectionOpen = true;
-            adapter.FetchEntityCollection(collectionToFill, bucket, maxNumberOfRecords, sort, prefetch, excludeIncludeFields, pageNumber, pageSize);
-            if (recordCount != -1)
+            try
             {
-                recordCount = adapter.GetDbCount(collectionToFill, bucket);
+                adapter.FetchEntityCollection(collectionToFill, bucket, maxNumberOfRecords, sort, prefetch, excludeIncludeFields, pageNumber, pageSize);
+                if (recordCount != -1)
+                {
+                    recordCount = adapter.GetDbCount(collectionToFill, bucket);
+                }
             }
-            if (madeAdapter)
+            finally
             {
-                adapter.CloseConnection();
-                adapter.KeepConnectionOpen = false; 
+                if (madeAdapter)
+                {
+                    adapter.CloseConnection();
+                    adapter.KeepConnectionOpen = false; 
+                }
             }
         }
 

@@ -69,12 +69,14 @@ namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
                 if (searchArgs[i].Contains("*"))
                 {
                     // Words with * are quoted, as the full-text syntax needs for prefix terms;
-                    // e.g. bar* becomes "bar*".
-                    searchSyntax = string.Format("\"{0}\"", searchArgs[i]);
+                    // e.g. bar* becomes "bar*". A double quote inside a word is doubled.
+                    searchSyntax = string.Format("\"{0}\"", searchArgs[i].Replace("\"", "\"\""));
                 }
                 else
                 {
-                    searchSyntax = searchArgs[i];
+                    // Other words are quoted too, so that a word such as and, or, not or near is
+                    // searched for and not read as an operator.
+                    searchSyntax = string.Format("\"{0}\"", searchArgs[i].Replace("\"", "\"\""));
                 }
                 wherePred.AddWithAnd(new FieldFullTextSearchPredicate(columnsToFilter.ToArray(), FullTextSearchOperator.Contains, searchSyntax));
             }
