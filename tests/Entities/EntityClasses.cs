@@ -1,5 +1,6 @@
 // Test entity family (adapter template): CustomerEntity 1:n OrderEntity 1:n OrderLineEntity, with
-// m:1 navigators back. Navigators and foreign keys are kept in sync by the ORM stand-in's EntityBase2.
+// m:1 navigators back, and CategoryEntity, whose parent is a category. Navigators and foreign keys
+// are kept in sync by the ORM stand-in's EntityBase2.
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

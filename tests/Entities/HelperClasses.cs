@@ -1,5 +1,6 @@
 // Test entity family (adapter template), hand-written in the shape of generated code:
-// field metadata, the collection class, the factory and the relations of Customer 1:n Order 1:n OrderLine.
+// field metadata, the collection class, the factory and the relations of Customer 1:n Order 1:n OrderLine
+// and of Category 1:n Category.
 using System;
 using System.Collections.Generic;
 using SD.LLBLGen.Pro.ORMSupportClasses;
