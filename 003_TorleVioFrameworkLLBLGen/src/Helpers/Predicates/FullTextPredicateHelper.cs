@@ -65,19 +65,10 @@ namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
 
             for (int i = 0; i <= searchArgs.Length - 1; i++)
             {
-                string searchSyntax = null;
-                if (searchArgs[i].Contains("*"))
-                {
-                    // Words with * are quoted, as the full-text syntax needs for prefix terms;
-                    // e.g. bar* becomes "bar*". A double quote inside a word is doubled.
-                    searchSyntax = string.Format("\"{0}\"", searchArgs[i].Replace("\"", "\"\""));
-                }
-                else
-                {
-                    // Other words are quoted too, so that a word such as and, or, not or near is
-                    // searched for and not read as an operator.
-                    searchSyntax = string.Format("\"{0}\"", searchArgs[i].Replace("\"", "\"\""));
-                }
+                // Every word is quoted: the full-text syntax needs it for prefix terms (bar* becomes
+                // "bar*"), and a word such as and, or, not or near is then searched for, not read
+                // as an operator. A double quote inside a word is doubled.
+                string searchSyntax = string.Format("\"{0}\"", searchArgs[i].Replace("\"", "\"\""));
                 wherePred.AddWithAnd(new FieldFullTextSearchPredicate(columnsToFilter.ToArray(), FullTextSearchOperator.Contains, searchSyntax));
             }
             return wherePred;
