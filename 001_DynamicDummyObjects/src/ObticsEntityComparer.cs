@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace DynamicDummyObjects
 {
     /// <summary>
-    /// The ObticsEntityComparer clas is responible for comparing Entity instances in dictionaries and all other forms of collections
+    /// The ObticsEntityComparer class is responsible for comparing Entity instances in dictionaries and all other forms of collections
     /// Because Entity override both GetHashCode() and Equals() methods, extra options may need to be used when comparing memory locations is required 
     /// </summary>
     public class ObticsEntityComparer: System.Collections.IEqualityComparer
@@ -23,7 +23,7 @@ namespace DynamicDummyObjects
         }
 
         /// <summary>
-        /// The GetHashCode() should generate a unique integer value that identfies each individual instance of an Entity, this implementation uses the Guid UniquieInstanceID property
+        /// The GetHashCode() should generate a unique integer value that identifies each individual instance of an Entity, this implementation uses the Guid UniqueInstanceID property
         /// to generate a unique hashcode
         /// </summary>
         public int GetHashCode(object obj)

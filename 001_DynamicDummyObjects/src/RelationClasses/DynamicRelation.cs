@@ -53,7 +53,8 @@ namespace DynamicDummyObjects.RelationClasses
 		}
 
 		/// <summary>
-		/// Returns an implementation of an InheritanceInfoProvider object	/// </summary>
+		/// Returns an implementation of an InheritanceInfoProvider object
+		/// </summary>
 		/// <returns>the concrete inheritanceinfoprovider to use</returns>
 		protected override SD.LLBLGen.Pro.ORMSupportClasses.IInheritanceInfoProvider GetInheritanceProvider()
 		{
