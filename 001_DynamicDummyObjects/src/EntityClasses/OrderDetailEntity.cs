@@ -133,16 +133,14 @@ namespace DynamicDummyObjects.EntityClasses
 		{
 			// Always empty because this entity has no relations; a new collection is returned on
 			// each call.
-			RelationCollection toReturn = new RelationCollection();
-			return toReturn;
+			return new RelationCollection();
 		}
 
 		/// <inheritdoc/>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override bool CheckOneWayRelations(string propertyName)
 		{
-			// The literal true has no effect, so the base class alone decides the result.
-			return true && base.CheckOneWayRelations(propertyName);
+			return base.CheckOneWayRelations(propertyName);
 		}
 		
 		/// <summary>Sets a related entity. Used by the .NET databinding model.</summary>
@@ -169,8 +167,7 @@ namespace DynamicDummyObjects.EntityClasses
 		public override List<IEntity2> GetDependingRelatedEntities()
 		{
 			// No related entities, so callers always get a new empty list.
-			List<IEntity2> toReturn = new List<IEntity2>();
-			return toReturn;
+			return new List<IEntity2>();
 		}
 		
 		/// <summary>Gets a list of all entities this entity has a relation with, where the FKFields are present in the PKField of this entity</summary>
@@ -179,8 +176,7 @@ namespace DynamicDummyObjects.EntityClasses
 		{
 			// Empty for the same reason; a new list is returned on each call so callers can change
 			// it.
-			List<IEntity2> toReturn = new List<IEntity2>();
-			return toReturn;
+			return new List<IEntity2>();
 		}
 		
 		/// <summary>Gets a list of all entity collections stored as member variables in this entity.</summary>
@@ -188,8 +184,7 @@ namespace DynamicDummyObjects.EntityClasses
 		public override List<IEntityCollection2> GetMemberEntityCollections()
 		{
 			// The entity holds no member collections, so this is always empty.
-			List<IEntityCollection2> toReturn = new List<IEntityCollection2>();
-			return toReturn;
+			return new List<IEntityCollection2>();
 		}
 
 		/// <summary>Performs the serialization and optional fixup for serialization of this object.</summary>
@@ -355,19 +350,13 @@ namespace DynamicDummyObjects.EntityClasses
 			// Both dictionaries are replaced; this runs only from the static constructor.
 			_customProperties = new Dictionary<string, string>();
 			_fieldsCustomProperties = new Dictionary<string, Dictionary<string, string>>();
-			Dictionary<string, string> fieldHashtable;
-			fieldHashtable = new Dictionary<string, string>();
 			// The keys must match the property names, and a duplicate key would throw during type
 			// initialization.
-			_fieldsCustomProperties.Add("Id", fieldHashtable);
-			fieldHashtable = new Dictionary<string, string>();
-			_fieldsCustomProperties.Add("Quantity", fieldHashtable);
-			fieldHashtable = new Dictionary<string, string>();
-			_fieldsCustomProperties.Add("Price", fieldHashtable);
-			fieldHashtable = new Dictionary<string, string>();
-			_fieldsCustomProperties.Add("DiscountPercentage", fieldHashtable);
-			fieldHashtable = new Dictionary<string, string>();
-			_fieldsCustomProperties.Add("Subtotal", fieldHashtable);
+			_fieldsCustomProperties.Add("Id", new Dictionary<string, string>());
+			_fieldsCustomProperties.Add("Quantity", new Dictionary<string, string>());
+			_fieldsCustomProperties.Add("Price", new Dictionary<string, string>());
+			_fieldsCustomProperties.Add("DiscountPercentage", new Dictionary<string, string>());
+			_fieldsCustomProperties.Add("Subtotal", new Dictionary<string, string>());
 		}
 		/// <summary>Initializes the class with empty data, as if it is a new Entity.</summary>
 		/// <param name="validator">The validator object for this OrderDetailEntity</param>
@@ -436,8 +425,7 @@ namespace DynamicDummyObjects.EntityClasses
 		protected override bool HasPopulatedMemberEntityCollections()
 		{
 			// The result depends only on the base class because this entity has no collections.
-			bool toReturn = base.HasPopulatedMemberEntityCollections();
-			return toReturn;
+			return base.HasPopulatedMemberEntityCollections();
 		}
 
 		/// <summary>Is called in the EntityBase due to deserialization. Will create a queue of member entity collections. </summary>
@@ -452,9 +440,7 @@ namespace DynamicDummyObjects.EntityClasses
 		public override System.Collections.Generic.Dictionary<string, object> GetRelatedData()
 		{
 			// No related data exists, so a new empty dictionary is always returned.
-			Dictionary<string, object> toReturn = new Dictionary<string, object>();
-		
-			return toReturn;
+			return new Dictionary<string, object>();
 		}
 
 		#region Included Code

@@ -37,10 +37,9 @@ namespace DynamicDummyObjects.FactoryClasses
 		/// <returns>filled array with IEntityField instances</returns>
 		internal static SD.LLBLGen.Pro.ORMSupportClasses.IEntityFieldCore[] CreateFields(string entityName)
 		{
-			var fieldProvider = HelperClasses.FieldInfoProviderSingleton.GetInstance();
 			// Returns the fields as an array of IEntityFieldCore rather than an IEntityFields2
 			// collection, for callers that work with raw fields.
-			return fieldProvider.GetEntityFieldsArray(entityName);
+			return HelperClasses.FieldInfoProviderSingleton.GetInstance().GetEntityFieldsArray(entityName);
 		}
 	}
 }

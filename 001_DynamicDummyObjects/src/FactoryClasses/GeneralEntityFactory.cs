@@ -27,7 +27,7 @@ namespace DynamicDummyObjects.FactoryClasses
 
 			// Returns null instead of throwing for an unknown type; callers that dereference the
 			// result will fail there.
-			return (SD.LLBLGen.Pro.ORMSupportClasses.IEntity2)((factoryToUse != null) ? factoryToUse.Create() : null);
+			return (factoryToUse != null) ? factoryToUse.Create() : null;
 		}
 	}
 }

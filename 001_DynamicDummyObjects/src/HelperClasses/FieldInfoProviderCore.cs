@@ -36,13 +36,13 @@ namespace DynamicDummyObjects.HelperClasses
 		{
 			// The index argument comes from OrderDetailFieldIndex, so registration order and enum
 			// order must stay aligned; Id is the only field flagged as primary key.
-			base.AddElementFieldInfo("OrderDetailEntity", "Id", typeof(System.Guid), true, false, false, false,  (int)OrderDetailFieldIndex.Id, 0, 0, (int)0);
-			base.AddElementFieldInfo("OrderDetailEntity", "Quantity", typeof(System.Int32), false, false, false, false,  (int)OrderDetailFieldIndex.Quantity, 0, 0, (int)10);
+			base.AddElementFieldInfo("OrderDetailEntity", "Id", typeof(System.Guid), true, false, false, false,  (int)OrderDetailFieldIndex.Id, 0, 0, 0);
+			base.AddElementFieldInfo("OrderDetailEntity", "Quantity", typeof(System.Int32), false, false, false, false,  (int)OrderDetailFieldIndex.Quantity, 0, 0, 10);
 			// Price, DiscountPercentage and Subtotal share scale 4 and precision 19; changing one
 			// column type needs the matching values here.
-			base.AddElementFieldInfo("OrderDetailEntity", "Price", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.Price, 0, 4, (int)19);
-			base.AddElementFieldInfo("OrderDetailEntity", "DiscountPercentage", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.DiscountPercentage, 0, 4, (int)19);
-			base.AddElementFieldInfo("OrderDetailEntity", "Subtotal", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.Subtotal, 0, 4, (int)19);}
+			base.AddElementFieldInfo("OrderDetailEntity", "Price", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.Price, 0, 4, 19);
+			base.AddElementFieldInfo("OrderDetailEntity", "DiscountPercentage", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.DiscountPercentage, 0, 4, 19);
+			base.AddElementFieldInfo("OrderDetailEntity", "Subtotal", typeof(System.Decimal), false, false, false, false,  (int)OrderDetailFieldIndex.Subtotal, 0, 4, 19);}
 
 		#endregion
 	}

@@ -21,8 +21,7 @@ namespace DynamicDummyObjects.RelationClasses
 		public virtual List<IEntityRelation> GetAllRelations()
 		{
 			// Returns a new empty list on every call, so callers may change it freely.
-			List<IEntityRelation> toReturn = new List<IEntityRelation>();
-			return toReturn;
+			return new List<IEntityRelation>();
 		}
 
 
