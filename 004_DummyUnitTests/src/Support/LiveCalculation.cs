@@ -20,7 +20,7 @@ namespace DummyUnitTests.Support
 
             ObticsProvider = ExpressionObserver<OrderDetailEntity>.Execute<decimal>(Item, Calculations.CalculateSubtotal());
 
-            (ObticsProvider as INotifyPropertyChanged).PropertyChanged += new PropertyChangedEventHandler(Item_PropertyChanged);
+            (ObticsProvider as INotifyPropertyChanged).PropertyChanged += new PropertyChangedEventHandler(ObticsProvider_PropertyChanged);
 
             // Sets Subtotal once right away, since the handler only runs after a later change.
             Recalculate();
@@ -28,12 +28,10 @@ namespace DummyUnitTests.Support
 
         void Recalculate()
         {
-            object value = ObticsProvider.Value;
-
-            Item.Subtotal = (decimal)value;
+            Item.Subtotal = (decimal)ObticsProvider.Value;
         }
 
-        void Item_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void ObticsProvider_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Recalculate();
         }
