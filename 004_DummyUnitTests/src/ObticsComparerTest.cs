@@ -56,8 +56,8 @@ namespace DummyUnitTests
 
             // The LiveCalculation instances are never read, but they must exist so that Subtotal
             // is set and kept current before the checks run.
-            LiveCalculation o1 = new LiveCalculation(orderDetail1);
-            LiveCalculation o2 = new LiveCalculation(orderDetail2);
+            LiveCalculation calculation1 = new LiveCalculation(orderDetail1);
+            LiveCalculation calculation2 = new LiveCalculation(orderDetail2);
 
             TestCalculationsFunctional(orderDetail1, orderDetail2);
         }
@@ -76,8 +76,8 @@ namespace DummyUnitTests
             Assert.AreEqual(orderDetail1, orderDetail2);
             Assert.AreEqual(orderDetail1.GetHashCode(), orderDetail2.GetHashCode());
 
-            LiveCalculation o1 = new LiveCalculation(orderDetail1);
-            LiveCalculation o2 = new LiveCalculation(orderDetail2);
+            LiveCalculation calculation1 = new LiveCalculation(orderDetail1);
+            LiveCalculation calculation2 = new LiveCalculation(orderDetail2);
 
             TestCalculationsFunctional(orderDetail1, orderDetail2);
         }
@@ -94,8 +94,8 @@ namespace DummyUnitTests
             Assert.AreEqual(orderDetail1, orderDetail2);
             Assert.AreEqual(orderDetail1.GetHashCode(), orderDetail2.GetHashCode());
 
-            LiveCalculation o1 = new LiveCalculation(orderDetail1);
-            LiveCalculation o2 = new LiveCalculation(orderDetail2);
+            LiveCalculation calculation1 = new LiveCalculation(orderDetail1);
+            LiveCalculation calculation2 = new LiveCalculation(orderDetail2);
 
             TestCalculationsFunctional(orderDetail1, orderDetail2);
         }
@@ -173,10 +173,7 @@ namespace DummyUnitTests
             {
                 // The value is written back unchanged through ForcedCurrentValueWrite so that each
                 // field counts as loaded rather than set.
-                object newValue = field.CurrentValue;
-                object oldValue = field.CurrentValue;
-
-                field.ForcedCurrentValueWrite(oldValue, newValue);
+                field.ForcedCurrentValueWrite(field.CurrentValue, field.CurrentValue);
                 field.IsChanged = false;
                 field.IsNull = false;
             }
