@@ -9,7 +9,7 @@ namespace TorleVio.Framework.Support {
     /// </summary>
     public class XmlClassSerializer<T> {
         #region I. Declarations
-        private XmlSerializer s = null;
+        private XmlSerializer serializer = null;
         private Type type = null;
         #endregion
 
@@ -21,7 +21,7 @@ namespace TorleVio.Framework.Support {
             type = typeof(T);
             // One serializer per instance; XmlSerializer builds its type mapping on creation,
             // which is the costly step.
-            s = new XmlSerializer(type);
+            serializer = new XmlSerializer(type);
         }
         #endregion
 
@@ -32,9 +32,8 @@ namespace TorleVio.Framework.Support {
         /// <param name="xml"></param>
         /// <returns></returns>
         public T Deserialize(String xml) {
-            TextReader r = new StringReader(xml);
             // The reader is closed by the overload below once deserialization finishes.
-            return this.Deserialize(r);
+            return this.Deserialize(new StringReader(xml));
         }
         /// <summary>
         /// Returns a Class <T> from an XmlDocument
@@ -42,8 +41,7 @@ namespace TorleVio.Framework.Support {
         /// <param name="doc"></param>
         /// <returns></returns>
         public T Deserialize(XmlDocument doc) {
-            TextReader r = new StringReader(doc.OuterXml);
-            return this.Deserialize(r);
+            return this.Deserialize(new StringReader(doc.OuterXml));
         }
         /// <summary>
         /// Returns a Class <T> from an IO TextReader
@@ -51,7 +49,7 @@ namespace TorleVio.Framework.Support {
         /// <param name="reader"></param>
         /// <returns></returns>
         public T Deserialize(TextReader reader) {
-            T data = (T)s.Deserialize(reader);
+            T data = (T)serializer.Deserialize(reader);
             // The caller's reader is always closed here, even though this method did not open it;
             // do not reuse it afterwards.
             reader.Close();
@@ -84,8 +82,8 @@ namespace TorleVio.Framework.Support {
             TextWriter writer = new StringWriter();
             // Replaces the serializer built in the constructor with a new one of the same type on
             // every call.
-            s = new XmlSerializer(type);
-            s.Serialize(writer, rootclass);
+            serializer = new XmlSerializer(type);
+            serializer.Serialize(writer, rootclass);
             writer.Flush();
             return writer;
         }
