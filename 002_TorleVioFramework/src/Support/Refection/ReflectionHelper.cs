@@ -51,8 +51,7 @@ namespace TorleVio.Framework.Support.Refection {
             // Leading whitespace left from the split is passed through to Assembly.Load.
             Assembly assemblyInfo = Assembly.Load(assemblyName);
             // Returns null, without throwing, when the assembly lacks the type.
-            Type ObjType = assemblyInfo.GetType(typeName);
-            return ObjType;
+            return assemblyInfo.GetType(typeName);
         }
 
         public static object CreateNewObject(Type typeToCreate,object[] args) {
@@ -67,17 +66,11 @@ namespace TorleVio.Framework.Support.Refection {
         public static bool isMethodReadable(MethodAccessPermissions myMethodAccess) {
             // Non-short-circuit |, so both comparisons always run; harmless here because neither
             // has side effects.
-            if (myMethodAccess == MethodAccessPermissions.Readable | myMethodAccess == MethodAccessPermissions.ReadWritable)
-                return true;
-            else
-                return false;
+            return myMethodAccess == MethodAccessPermissions.Readable | myMethodAccess == MethodAccessPermissions.ReadWritable;
         }
 
         public static bool isMethodWritable(MethodAccessPermissions myMethodAccess) {
-            if (myMethodAccess == MethodAccessPermissions.Writable | myMethodAccess == MethodAccessPermissions.ReadWritable)
-                return true;
-            else
-                return false;
+            return myMethodAccess == MethodAccessPermissions.Writable | myMethodAccess == MethodAccessPermissions.ReadWritable;
         }
         #endregion
 
@@ -133,52 +126,30 @@ namespace TorleVio.Framework.Support.Refection {
             }
         }
 
-        public static bool HasMember(Type myType, string FieldName) {
+        public static bool HasMember(Type myType, string PropertyFieldName) {
             // Same field-then-property order as the getters, so HasMember agrees with what
             // GetMemberValue would find.
-            if (HasField(myType, FieldName))
-                return true;
-            else if (HasProperty(myType, FieldName))
-                return true;
-            else
-                return false;
+            return HasField(myType, PropertyFieldName) || HasProperty(myType, PropertyFieldName);
         }
-        public static bool HasMember(object myObject, string FieldName) {
-            if (HasField(myObject, FieldName))
-                return true;
-            else if (HasProperty(myObject, FieldName))
-                return true;
-            else
-                return false;
+        public static bool HasMember(object myObject, string PropertyFieldName) {
+            return HasField(myObject, PropertyFieldName) || HasProperty(myObject, PropertyFieldName);
         }   
         #endregion
 
         #region Field
         public static bool HasField(Type myType, string FieldName) {
-            if (GetFieldInfo(myType, FieldName) != null)
-                return true;
-            else
-                return false;
+            return GetFieldInfo(myType, FieldName) != null;
         }
         public static bool HasField(object myObject, string FieldName) {
-            if (GetFieldInfo(myObject, FieldName) != null)
-                return true;
-            else
-                return false;
+            return GetFieldInfo(myObject, FieldName) != null;
         }
         #endregion
         #region Method
-        public static bool HasMethod(Type myType, string FieldName) {
-            if (GetMethodInfo(myType, FieldName) != null)
-                return true;
-            else
-                return false;
+        public static bool HasMethod(Type myType, string MethodName) {
+            return GetMethodInfo(myType, MethodName) != null;
         }
-        public static bool HasMethod(object myObject, string FieldName) {
-            if (GetMethodInfo(myObject, FieldName) != null)
-                return true;
-            else
-                return false;
+        public static bool HasMethod(object myObject, string MethodName) {
+            return GetMethodInfo(myObject, MethodName) != null;
         }
 
         public static MethodInfo GetMethodInfo(object myObject, string MethodName) {            
@@ -245,19 +216,13 @@ namespace TorleVio.Framework.Support.Refection {
 
         #region Property Values
         public static bool HasProperty(Type myType, string PropertyName) {
-            if (GetPropertyInfo(myType, PropertyName) != null)
-                return true;
-            else
-                return false;
+            return GetPropertyInfo(myType, PropertyName) != null;
         }
         public static bool HasProperty(object myObject, string PropertyName) {
-            if (GetPropertyInfo(myObject, PropertyName) != null)
-                return true;
-            else
-                return false;
+            return GetPropertyInfo(myObject, PropertyName) != null;
         }
-        public static object GetSharedFieldValue(Type myType, string PropertyName) {
-            FieldInfo myField = GetFieldInfo(myType, PropertyName);
+        public static object GetSharedFieldValue(Type myType, string FieldName) {
+            FieldInfo myField = GetFieldInfo(myType, FieldName);
             // Static access: a null target is correct only for static fields, and a missing field
             // throws NullReferenceException.
             return myField.GetValue(null);
@@ -276,12 +241,12 @@ namespace TorleVio.Framework.Support.Refection {
             return myField.GetValue(myObject);
         }
 
-        public static void SetFieldValue(object myObject, string PropertyName, object myValue) {
-            FieldInfo myField = GetFieldInfo(myObject, PropertyName);
+        public static void SetFieldValue(object myObject, string FieldName, object myValue) {
+            FieldInfo myField = GetFieldInfo(myObject, FieldName);
             myField.SetValue(myObject, myValue);
         }
-        public static void SetSharedFieldValue(Type myType, string PropertyName, object myValue) {
-            FieldInfo myField = GetFieldInfo(myType, PropertyName);
+        public static void SetSharedFieldValue(Type myType, string FieldName, object myValue) {
+            FieldInfo myField = GetFieldInfo(myType, FieldName);
             myField.SetValue(null, myValue);
         }
 
@@ -360,10 +325,8 @@ namespace TorleVio.Framework.Support.Refection {
                 Type[] Parameters = new Type[] { }; //no parameters for a get property
                 // Empty types array restricts the match to non-indexer properties;
                 // FlattenHierarchy adds inherited public static ones.
-                PropertyInfo prop =
-                    myType.GetProperty(PropertyName, DefaultFlags | BindingFlags.GetProperty | BindingFlags.FlattenHierarchy, null, null, Parameters, null);
                 // Returns null, not an exception, when nothing matches.
-                return prop;
+                return myType.GetProperty(PropertyName, DefaultFlags | BindingFlags.GetProperty | BindingFlags.FlattenHierarchy, null, null, Parameters, null);
             } catch (Exception ex) {
                 throw new Exception("Could not get PropertyInfo for " + myType.Name + "." + PropertyName, ex);
             }
@@ -384,8 +347,7 @@ namespace TorleVio.Framework.Support.Refection {
             return myFieldInfoList;
         }
         public static IList<FieldInfo> GetFields(object myObject) {
-            Type myType = myObject.GetType();
-            return GetFields(myType);
+            return GetFields(myObject.GetType());
         }
         public static IList<PropertyInfo> GetProperties(Type myType) {
             List<PropertyInfo> myPropertyInfoList = new List<PropertyInfo>();
@@ -393,8 +355,7 @@ namespace TorleVio.Framework.Support.Refection {
             return myPropertyInfoList;
         }
         public static IList<PropertyInfo> GetProperties(object myObject) {
-            Type myType = myObject.GetType();
-            return GetProperties(myType);
+            return GetProperties(myObject.GetType());
         }
 
         public static List<string> GetFieldNames(object myObject) {
@@ -409,10 +370,10 @@ namespace TorleVio.Framework.Support.Refection {
         public static List<string> GetMemberNames(object myObject) {
             Type myType = myObject.GetType();
             // Includes methods, constructors and events; overloads give repeated names.
-            MemberInfo[] PropertyInfos = myType.GetMembers();
+            MemberInfo[] memberInfos = myType.GetMembers();
             List<string> myList = new List<string>();
-            foreach (MemberInfo myProp in PropertyInfos) {
-                myList.Add(myProp.Name);
+            foreach (MemberInfo myMember in memberInfos) {
+                myList.Add(myMember.Name);
             }
             return myList;
         }
