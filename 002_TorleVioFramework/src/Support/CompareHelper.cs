@@ -29,8 +29,7 @@ namespace TorleVio.Framework.Support {
                 var array2 = (Array)Object2;
                 // Arrays are compared item by item, so two distinct arrays with equal contents
                 // count as equal.
-                var equality = ArraysEqual(array1, array2);
-                if (!equality)
+                if (!ArraysEqual(array1, array2))
                     return false;
             } else {
                 // For non-arrays this defers to the runtime type's Equals override, so reference

@@ -13,15 +13,14 @@ namespace TorleVio.Framework.Support.Strings {
         /// <returns></returns>
         public static string RemoveHtml(string HTMLToStrip) {
             //Check to see if there is any text before we bother continuing
-            if(Convert.ToBoolean(HTMLToStrip=="")) {
+            if(HTMLToStrip=="") {
                 // Null is not caught by this check and reaches Regex.Replace, which throws
                 // ArgumentNullException.
                 return "";
             } else {
                 //strip out HTML
-                string stringToReturn = Regex.Replace(HTMLToStrip, "<(.|\\n)*?>", string.Empty);
                 //return the string as requested
-                return stringToReturn;
+                return Regex.Replace(HTMLToStrip, "<(.|\\n)*?>", string.Empty);
             }
         }
         public static void ClearAllWhiteSpaces(ref string input) {
