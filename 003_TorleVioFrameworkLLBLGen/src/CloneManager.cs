@@ -27,31 +27,26 @@ namespace TorleVio.Framework.LLBLGen
 
         public TEntity CloneEntityAsNew<TEntity>(TEntity myEntity, CloneHelper.CloneNewEntityLevel myCloneLevel, bool RequirePrefetch, RelationFilter myRelationFilter) where TEntity : IEntityCore
         {
-            IEntityCore newReturnEntity = CloneEntityAsNewCommon((IEntityCore)myEntity, myCloneLevel, RequirePrefetch, myRelationFilter);
-            
-            return (TEntity)newReturnEntity;
+            return (TEntity)CloneEntityAsNewCommon(myEntity, myCloneLevel, RequirePrefetch, myRelationFilter);
         }
 
         private IEntityCore CloneEntityAsNewCommon(IEntityCore myEntity, CloneHelper.CloneNewEntityLevel myCloneLevel, bool RequirePrefetch, RelationFilter myRelationFilter)
         {
-            IEntityCore returnEntity = null;
             // Returns the clone made earlier, which also stops endless recursion when child and
             // parent refer back to each other.
             if (myClonedEntities.ContainsKey(myEntity))
             {
-                returnEntity = myClonedEntities[myEntity];
-                return returnEntity;
+                return myClonedEntities[myEntity];
             }
-            returnEntity = CloneHelper.CloneSingleEntityAsNew<IEntityCore>(myEntity);
+            IEntityCore returnEntity = CloneHelper.CloneSingleEntityAsNew<IEntityCore>(myEntity);
             // The clone is registered before its relations are walked, so a child that points back
             // to this entity gets this clone.
             myClonedEntities.Add(myEntity, returnEntity);
 
             Dictionary<IEntityRelation, IEntityCore> parentEntities = LLBLGenCommon.GetParentEntities(myEntity, RequirePrefetch);
 
-            foreach (IEntityRelation relationKey in parentEntities.Keys)
+            foreach (IEntityRelation myParentRelation in parentEntities.Keys)
             {
-                IEntityRelation myParentRelation = relationKey;
 
 
                 IEntityCore parentEntity = parentEntities[myParentRelation];
@@ -88,11 +83,11 @@ namespace TorleVio.Framework.LLBLGen
                 // null, so all their children are cloned.
                 if (myRelationFilter == null || myRelationFilter.isRelationAllowed(myChildRelation))
                 {
-                    foreach (IEntityCore childEntityInCollection in (System.Collections.IEnumerable)childEntityCollection)
+                    foreach (IEntityCore childEntityInCollection in childEntityCollection)
                     {
                         // The child is reached from this entity through its clone's parent links,
                         // so the returned value is not needed here.
-                        IEntityCore cloneTargetChildEntity = CloneEntityAsNewCommon(childEntityInCollection, myCloneLevel, RequirePrefetch, null);
+                        CloneEntityAsNewCommon(childEntityInCollection, myCloneLevel, RequirePrefetch, null);
                     }
                 }
             }
