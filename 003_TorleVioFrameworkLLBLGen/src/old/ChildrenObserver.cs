@@ -104,7 +104,7 @@ namespace TorleVio.Framework.LLBLGen.old
         {
             // The instance is not kept; each level that subscribes is kept in myLevels, so
             // StopObserving can detach it.
-            GraphObserverLevel i = new GraphObserverLevel(this, myRootEntity, null);
+            new GraphObserverLevel(this, myRootEntity, null);
         }
 
         public void StopObserving()

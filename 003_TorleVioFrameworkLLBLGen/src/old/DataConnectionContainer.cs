@@ -61,7 +61,7 @@ namespace TorleVio.Framework.LLBLGen.old
             }
             else
             {
-                ((IDisposable)this.Adapter).Dispose();
+                this.Adapter.Dispose();
                 this.Adapter = null;
             }
         }

@@ -29,9 +29,9 @@ namespace TorleVio.Framework.LLBLGen.old
 
             for (int i = 0; i < this.UnderlyingList.Count; i++)
             {
-                IEntityCollectionCore myList = this.UnderlyingList[i];
+                IEntityCollectionCore curList = this.UnderlyingList[i];
 
-                foreach (IEntityCore curEntity in myList)
+                foreach (IEntityCore curEntity in curList)
                 {
                     AllEntities.Add(curEntity);
                 }
@@ -98,9 +98,9 @@ namespace TorleVio.Framework.LLBLGen.old
             // The list is built a second time here. DeleteCommitOrder puts the deletes into the
             // unit of work in an order that lets the database accept them.
             IList<IEntityCore> DeleteList = this.GetAllEntitiesToRemove();
-            DeleteCommitOrder orderi = new DeleteCommitOrder();
+            DeleteCommitOrder order = new DeleteCommitOrder();
 
-            orderi.AddDeletesToWork(myWorkContainer, DeleteList);
+            order.AddDeletesToWork(myWorkContainer, DeleteList);
             if (DeleteList.Count > 0)
             {
                 // The transaction is created from the first entity, so that entity's data-access
@@ -164,14 +164,14 @@ namespace TorleVio.Framework.LLBLGen.old
         {
 
             // Cancel starts as false, so a collection is tracked unless a subscriber sets Cancel.
-            System.ComponentModel.CancelEventArgs ewq = new System.ComponentModel.CancelEventArgs(false);
+            System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs(false);
 
             if (this.OnEntityToBeDeleteTracked != null)
             {
-                this.OnEntityToBeDeleteTracked(argEntity, ewq);
+                this.OnEntityToBeDeleteTracked(argEntity, e);
             }
 
-            if (ewq.Cancel == false)
+            if (e.Cancel == false)
             {
                 Add(argChildCollection, this.myAllowExistingDeletedEntites);
             }
@@ -238,7 +238,7 @@ namespace TorleVio.Framework.LLBLGen.old
         #region Delete Multi
         public void DeleteMulti()
         {
-            DeleteMulti((ITransaction)null);
+            DeleteMulti(null);
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace TorleVio.Framework.LLBLGen.old
 
                             foreach (IEntityCore childEntity in ChildCollectionItem)
                             {
-                                GraphObserverLevel graphObserver = new GraphObserverLevel(myRootObserver, childEntity, myEntity);
+                                new GraphObserverLevel(myRootObserver, childEntity, myEntity);
                             }
                             // Subscribed after the existing children are walked, so entities
                             // already present do not raise ChildCollectionEntityAdded.
@@ -123,7 +123,7 @@ namespace TorleVio.Framework.LLBLGen.old
             // changed events still fire.
             if(!myRootObserver.GetObservedEntities().Contains( newEntity))
             {
-                GraphObserverLevel graphObserver = new GraphObserverLevel(myRootObserver, newEntity, myEntity);
+                new GraphObserverLevel(myRootObserver, newEntity, myEntity);
             }
 
             myRootObserver.RaiseChildCollectionEntityAddedEvent(myEntity, newEntity, myParentEntity);
@@ -173,7 +173,7 @@ namespace TorleVio.Framework.LLBLGen.old
                 {
                     // Created before the events are raised so listeners already see the sibling in
                     // the observed list.
-                    GraphObserverLevel graphObserver = new GraphObserverLevel(myRootObserver, mySibling, myEntity);
+                    new GraphObserverLevel(myRootObserver, mySibling, myEntity);
 
                     myRootObserver.RaiseSiblingFoundEvent(myEntity, mySibling, myParentEntity);
                     myRootObserver.RaiseChildChangedEvent(myEntity, myParentEntity);
