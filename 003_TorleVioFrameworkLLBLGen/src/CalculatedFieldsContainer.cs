@@ -90,14 +90,12 @@ namespace TorleVio.Framework.LLBLGen
             object myNewHelperFields = Activator.CreateInstance(myHelperFieldsType);
             Dictionary<string, IEntityFieldCore> myPropertiesAndFields = ReflectionHelper.GetAllReadableValues<IEntityFieldCore>(myNewHelperFields);
 
-            bool IsEntityProperty = false;
             foreach (IEntityFieldCore myPropertyOrField in myPropertiesAndFields.Values)
             {
 
                 // Only members that are EntityProperty are kept. Plain entity fields returned by
                 // the reflection call are skipped.
-                IsEntityProperty = myPropertyOrField is EntityProperty;
-                if (IsEntityProperty) myCalculatedFields.Add((myPropertyOrField as EntityProperty));
+                if (myPropertyOrField is EntityProperty) myCalculatedFields.Add(myPropertyOrField as EntityProperty);
 
             }
 

@@ -59,13 +59,9 @@ namespace TorleVio.Framework.LLBLGen
             switch (FilterType)
             {
                 case LLBLGenCommon.FilterListType.Blacklist:
-                    if (this.ContainsEquivalent(myRelation))
-                        return false;
-                    return true;
+                    return !this.ContainsEquivalent(myRelation);
                 case LLBLGenCommon.FilterListType.Whitelist:
-                    if (this.ContainsEquivalent(myRelation))
-                        return true;
-                    return false;
+                    return this.ContainsEquivalent(myRelation);
 
                 // Any other filter type denies every relation.
                 default:

@@ -36,7 +36,7 @@ namespace TorleVio.Framework.LLBLGen.Graph
             // be on the wrong side.
             if (!type.Equals(startEntity.GetType()))
                 throw new ArgumentException("Relation does not go from StartEntity to RelatedEntity!");
-            IEntityCore preparedEntity = LLBLGenCommon.GetRelatedEntity((IEntityCore)startEntity, relation);
+            IEntityCore preparedEntity = LLBLGenCommon.GetRelatedEntity(startEntity, relation);
             if (preparedEntity != null)
                 return;
             IContrivableEntity nonContrivedEntity = (IContrivableEntity)LLBLGenCommon.CreateEntityUsingRelation(relation, startEntity.GetType());
