@@ -54,9 +54,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// </summary>
         public void AddEntireGraph(IEntityCore myRootEntity)
         {
-            IList<IEntityCore> e = LLBLGenCommon.GetEntitiesInGraph(myRootEntity);
             // Don't bother looking for relationships, all the entities are in this collection
-            foreach (IEntityCore entity in e)
+            foreach (IEntityCore entity in LLBLGenCommon.GetEntitiesInGraph(myRootEntity))
             {
                 Add(entity);
             }
@@ -68,9 +67,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// </summary>
         public void AddEntireGraph(IEntityCollectionCore myEntityCollection)
         {
-            IList<IEntityCore> e = LLBLGenCommon.GetEntitiesInGraph(myEntityCollection);
             // Don't bother looking for relationships, all the entities are in this collection
-            foreach (IEntityCore entity in e)
+            foreach (IEntityCore entity in LLBLGenCommon.GetEntitiesInGraph(myEntityCollection))
             {
                 Add(entity);
             }
@@ -96,15 +94,15 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             }
             else
             {
-                Type localType = typeof(TEntity);
+                Type entityType = typeof(TEntity);
                 // A null typed only as IEntityCore gives no concrete type to build an empty
                 // collection from. For a concrete TEntity, the empty collection still yields a
                 // table with that entity's columns.
-                if (localType.Name.EndsWith("IEntityCore"))
+                if (entityType.Name.EndsWith("IEntityCore"))
                 {
                     throw new Exception("Why was a Null Entity added for Exporting, without a strong type?");
                 }
-                IEntityCollectionCore ecc = LLBLGenCommon.CreateEntityCollectionCore(localType);
+                IEntityCollectionCore ecc = LLBLGenCommon.CreateEntityCollectionCore(entityType);
                 myEntityCollections.Add(ecc);
             }
         }
@@ -131,7 +129,6 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         /// in the entity view, an exception is thrown.  If false, nothing will be returned</param>
         public void Add(IEntityCollectionCore myEntityCollection, IEntityRelation myRelatedEntityRelation, bool RequirePrefetch)
         {
-            IEntityCore ec;
             IEntityCore relatedEntity;
             IEntityCollectionCore relatedCollection;
             // A "MyParent" relation gives one parent entity per item; any other relation gives a
@@ -139,18 +136,16 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             // times, and the export merges them by type.
             if (LLBLGenCommon.GetSimpleRelationType(myRelatedEntityRelation) == LLBLGenCommon.SimpleRelationType.MyParent)
             {
-                foreach (IEntityCore tempLocalVar in myEntityCollection)
+                foreach (IEntityCore ec in myEntityCollection)
                 {
-                    ec = (IEntityCore)tempLocalVar;
                     relatedEntity = LLBLGenCommon.GetRelatedEntity(ec, myRelatedEntityRelation, RequirePrefetch);
                     Add(relatedEntity);
                 }
             }
             else
             {
-                foreach (IEntityCore tempLocalVar2 in myEntityCollection)
+                foreach (IEntityCore ec in myEntityCollection)
                 {
-                    ec = (IEntityCore)tempLocalVar2;
                     relatedCollection = LLBLGenCommon.GetRelatedEntityCollection(ec, myRelatedEntityRelation, RequirePrefetch);
                     Add(relatedCollection);
                 }
@@ -324,7 +319,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                     // Rows where either side is DBNull never count as a match, so a null FK ends
                     // up treated as "no parent" and is written back as DBNull. The check costs
                     // child rows × parent rows.
-                    if (!object.ReferenceEquals(parentVal, System.DBNull.Value) & !object.ReferenceEquals(childVal, System.DBNull.Value))
+                    if (!object.ReferenceEquals(parentVal, System.DBNull.Value) && !object.ReferenceEquals(childVal, System.DBNull.Value))
                     {
                         if (object.Equals(parentVal, childVal)) foundParent = true;
                     }
@@ -344,11 +339,9 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 dt.ParentRelations.Clear();
                 dt.ChildRelations.Clear();
             }
-            DataRelation dreln;
             while (myDataSet.Relations.Count > 0)
             {
-                dreln = myDataSet.Relations[0];
-                myDataSet.Relations.Remove(dreln);
+                myDataSet.Relations.Remove(myDataSet.Relations[0]);
             }
         }
         private void CreateRelations(DataSet myDataSet, Dictionary<string, IEntityCollectionCore> myDictionary)
@@ -370,7 +363,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                     DataTable childTable = GetChildTableFromRelation(myDataSet, relation);
                     // Relations to entity types that have no table in this DataSet are skipped.
                     // This is normal for flattened sets, which hold only some of the types.
-                    if ((childTable == null) | (parentTable == null)) continue;
+                    if ((childTable == null) || (parentTable == null)) continue;
                     DataRelation dr = CreateDataRelation(myDataSet, relation);
                     bool add = false;
                     if (dr != null)
@@ -382,7 +375,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                             // Only the first column of each relation is compared, which is enough
                             // because every relation built here has a single column. Duplicates
                             // come up when both entity types report the same relation.
-                            if (object.ReferenceEquals(drCheck.ChildColumns[0], dr.ChildColumns[0]) & object.ReferenceEquals(drCheck.ParentColumns[0], dr.ParentColumns[0]))
+                            if (object.ReferenceEquals(drCheck.ChildColumns[0], dr.ChildColumns[0]) && object.ReferenceEquals(drCheck.ParentColumns[0], dr.ParentColumns[0]))
                             {
                                 add = false;
                             }
@@ -409,10 +402,10 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             // Returns null when a column is missing or no DataRelation exists, for example when
             // BuildDataRelations is false. That null is still added to the join order passed to
             // FlattenDataSet.
-            if (dcChild == null | dcParent == null) return null;
+            if (dcChild == null || dcParent == null) return null;
             foreach (DataRelation dr in myDataSet.Relations)
             {
-                if (object.ReferenceEquals(dr.ChildColumns[0], dcChild) & object.ReferenceEquals(dr.ParentColumns[0], dcParent))
+                if (object.ReferenceEquals(dr.ChildColumns[0], dcChild) && object.ReferenceEquals(dr.ParentColumns[0], dcParent))
                 {
                     return dr;
                 }
@@ -441,8 +434,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 parentKeyName = LLBLGenCommon.GetPrimaryKeyFieldName(myRelation);
             }
             DataTable parentTable = GetParentTableFromRelation(myDataSet, myRelation);
-            DataColumn parentColumn = parentTable.Columns[parentKeyName];
-            return parentColumn;
+            return parentTable.Columns[parentKeyName];
         }
         private DataColumn GetChildDataColumnFromRelation(DataSet myDataSet, IEntityRelation myRelation)
         {
@@ -458,8 +450,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 childKeyName = LLBLGenCommon.GetForeignKeyFieldName(myRelation);
             }
             DataTable childTable = GetChildTableFromRelation(myDataSet, myRelation);
-            DataColumn childColumn = childTable.Columns[childKeyName];
-            return childColumn;
+            return childTable.Columns[childKeyName];
         }
         /// <summary>
         /// Helper method to construct the necessary DataRelation for an EntityRelation in a particular dataset
@@ -472,7 +463,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             if (myRelation.MappedFieldName == null) return null;
             DataColumn parentColumn = GetParentDataColumnFromRelation(myDataSet, myRelation);
             DataColumn childColumn = GetChildDataColumnFromRelation(myDataSet, myRelation);
-            if (parentColumn == null | childColumn == null)
+            if (parentColumn == null || childColumn == null)
             {
                 throw new Exception("Could not find one or both columns! Case sensitive? Does the DataTable have ANY columns?  This can happen if no Entities were in an EntityCollection when the DataTable was generated");
             }
@@ -481,8 +472,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             // column is made nullable to allow that. This changes the exported data.
             ClearMissingForeignKeys(parentColumn, childColumn);
             string relationName = BuildRelationName(myDataSet, parentColumn.Table.TableName + "-" + childColumn.Table.TableName);
-            DataRelation dr = new DataRelation(relationName, parentColumn, childColumn);
-            return dr;
+            return new DataRelation(relationName, parentColumn, childColumn);
         }
         private string BuildRelationName(DataSet myDataSet, string myDefaultRelationName)
         {
@@ -644,9 +634,8 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                         // table (for example when it was not projected), IndexOf gives -1 and
                         // the new column stays at the end.
                         int origOrdinal = myDataTable.Columns.IndexOf(efc.Name);
-                        int newOrdinal = origOrdinal;
                         DataColumn col = myDataTable.Columns.Add(relatedFieldName, typeof(Guid));
-                        if (newOrdinal >= 0) col.SetOrdinal(newOrdinal);
+                        if (origOrdinal >= 0) col.SetOrdinal(origOrdinal);
                     }
                     if (relatedEntity == null)
                     {
