@@ -227,10 +227,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             {
 
                 // Relations leading to a parent are left to DiffEntityParents and do nothing here.
-                if (myRelationship.RelationType == LLBLGenCommon.RelationDirection.MyParent)
-                {
-                    
-                } else
+                if (myRelationship.RelationType != LLBLGenCommon.RelationDirection.MyParent)
                 {
                     myRelationSwitchPerspective = myRelationship.Relation;
 
@@ -308,14 +305,14 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
                     // A parent present on only one side counts as a change, for example a link
                     // that was set to null or newly set.
-                    if ((myOriginalParent == null & myRevisedParent != null) || (myOriginalParent != null & myRevisedParent == null))
+                    if ((myOriginalParent == null && myRevisedParent != null) || (myOriginalParent != null && myRevisedParent == null))
                     {
                         ParentsAreDifferent = true;
                     }
 
                     // When both parents exist, only a differing ObjectID counts. The parents'
                     // field values are not compared here.
-                    if (myOriginalParent != null & myRevisedParent != null && myOriginalParent.ObjectID != myRevisedParent.ObjectID)
+                    if (myOriginalParent != null && myRevisedParent != null && myOriginalParent.ObjectID != myRevisedParent.ObjectID)
                     {
                         ParentsAreDifferent = true;
                     }
@@ -355,7 +352,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             {
 
                 // AnyMatch is a looser match than the ClonedObjectID match used for the root.
-                myRevisedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myRevisedCollection, myOriginalEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
+                myRevisedEntity = (IGraphManagedEntity) LLBLGenCommon.GetEntityInCollection(myRevisedCollection, myOriginalEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
 
                 if (myRevisedEntity == null)
                 {
@@ -384,7 +381,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                 
                 // Additions use the same AnyMatch lookup as removals, so an entity paired with an
                 // original one above is not also reported as added.
-                if (LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myOriginalCollection, myRevisedEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch) == null)
+                if (LLBLGenCommon.GetEntityInCollection(myOriginalCollection, myRevisedEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch) == null)
                 {
 
                     myDifference = new GraphActionCollectionChangedArgs (myRevisedParentEntity, myParentRelation, myRevisedEntity, myRevisedCollection, LLBLGenCommon.SimpleAddRemoveType.Add);

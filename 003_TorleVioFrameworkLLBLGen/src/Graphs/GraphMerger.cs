@@ -178,26 +178,23 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             IGraphManagedEntity MatchedEntity;
             foreach (IEntityGraphAction myAction in myActions)
             {
-                MatchedEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInGraph((IEntityCore)myAction.AppliesToEntity, (IEntityCore)myGraphToApplyTo.RootEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
+                MatchedEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInGraph(myAction.AppliesToEntity, myGraphToApplyTo.RootEntity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
 
                 if (MatchedEntity != null)
                 {
                     if (myAction is GraphActionFieldChangedArgs)
                     {
-                        var FieldDiff = (GraphActionFieldChangedArgs)myAction;
-                        MergeField(MatchedEntity, FieldDiff);
+                        MergeField(MatchedEntity, (GraphActionFieldChangedArgs)myAction);
                     }
 
                     if (myAction is GraphActionParentChangedArgs)
                     {
-                        var ParentDiff = (GraphActionParentChangedArgs)myAction;
-                        MergeParent(MatchedEntity, ParentDiff);
+                        MergeParent(MatchedEntity, (GraphActionParentChangedArgs)myAction);
                     }
 
                     if (myAction is GraphActionCollectionChangedArgs)
                     {
-                        var ChildDiff = (GraphActionCollectionChangedArgs)myAction;
-                        MergeChild(MatchedEntity, ChildDiff);
+                        MergeChild(MatchedEntity, (GraphActionCollectionChangedArgs)myAction);
                     }
 
                     if (myAction is GraphActionDeleteChangeArgs)
@@ -222,7 +219,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             CancelEventArgs ce = new CancelEventArgs(false);
             if (MergingField != null)
             {
-                MergingField(myEntity, (IGraphManagedEntity)myDifference.Entity, OldField, NewField, ce);
+                MergingField(myEntity, myDifference.Entity, OldField, NewField, ce);
             }
             if (!ce.Cancel && !FireEventsOnly && (OldField == null || !OldField.IsReadOnly))
             {
@@ -238,7 +235,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             CancelEventArgs ce = new CancelEventArgs(false);
             if (MergingParent != null)
             {
-                MergingParent(myEntity, (IGraphManagedEntity)myDifference.StartEntity, myDifference.RelationToEndEntity, (IGraphManagedEntity)myDifference.EndEntity, OldParent, ce);
+                MergingParent(myEntity, myDifference.StartEntity, myDifference.RelationToEndEntity, myDifference.EndEntity, OldParent, ce);
             }
 
             if (!ce.Cancel && !FireEventsOnly)
@@ -264,7 +261,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             CancelEventArgs ce = new CancelEventArgs(false);
             if (MergingChildAdded != null)
             {
-                MergingChildAdded(myEntity, (IGraphManagedEntity)myDifference.StartEntity, OldCollection, myDifference.Collection, myDifference.RelationToEndEntity, (IGraphManagedEntity)myDifference.EndEntity, ce);
+                MergingChildAdded(myEntity, myDifference.StartEntity, OldCollection, myDifference.Collection, myDifference.RelationToEndEntity, myDifference.EndEntity, ce);
             }
 
             if (!ce.Cancel && !FireEventsOnly)
@@ -285,7 +282,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             CancelEventArgs ce = new CancelEventArgs(false);
             if (MergingChildRemoved != null)
             {
-                MergingChildRemoved(myEntity, (IGraphManagedEntity)myDifference.StartEntity, OldCollection, RevisedCollection, myDifference.RelationToEndEntity, ChildToRemove, ce);
+                MergingChildRemoved(myEntity, myDifference.StartEntity, OldCollection, RevisedCollection, myDifference.RelationToEndEntity, ChildToRemove, ce);
             }
 
             if (!ce.Cancel && !FireEventsOnly)
@@ -325,11 +322,11 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
         private void MergeDelete(GraphActionDeleteChangeArgs myDifference)
         {
-            IGraphManagedEntity RealEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myOriginalGraph.GetAllEntitiesInGraph(), (IEntityCore)myDifference.Entity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
+            IGraphManagedEntity RealEntity = (IGraphManagedEntity)LLBLGenCommon.GetEntityInCollection((System.Collections.IList)myOriginalGraph.GetAllEntitiesInGraph(), myDifference.Entity, LLBLGenCommon.CloneMatchLevel.AnyMatch);
 
             //If the "Real" Entity doesn't exist in the Original Graph, that means you are deleting something new, in which case you don't have to do anything but mark it for delete.
             IGraphManagedEntity Entity = RealEntity;
-            if (Entity == null) Entity = (IGraphManagedEntity)myDifference.Entity;
+            if (Entity == null) Entity = myDifference.Entity;
 
             CancelEventArgs ce = new CancelEventArgs(false);
             if (MergingDelete != null)
@@ -432,7 +429,6 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             string id;
             System.Data.DataRow r2;
             object v1, v2;
-            bool IsEqual;
 
             foreach (System.Data.DataTable t in MasterDataSet.Tables)
             {
@@ -458,8 +454,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
                         v1 = r[c];
                         v2 = r2[c2];
 
-                        IsEqual = CompareHelper.ObjectEquals(v1, v2);
-                        if (!IsEqual)
+                        if (!CompareHelper.ObjectEquals(v1, v2))
                         {
                             return false;
                         }
