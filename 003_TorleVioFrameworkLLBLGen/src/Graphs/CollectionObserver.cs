@@ -2,6 +2,7 @@
 
 using System;
 using SD.LLBLGen.Pro.ORMSupportClasses;
+using TorleVio.Framework.LLBLGen.Graph;
 
 #endregion
 
@@ -39,7 +40,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         private void VerifyGraphEntity(IEntityCore entity)
         {
 
-            if (!(entity is TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity)) 
+            if (!(entity is IGraphManagedEntity)) 
                 throw new Exception("Entity is not an IGraphManagedEntity!");
                     
         }
@@ -48,7 +49,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         {
 
             VerifyGraphEntity(e.InvolvedEntity);
-            TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity myCollectionEntity = (TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity) e.InvolvedEntity;
+            IGraphManagedEntity myCollectionEntity = (IGraphManagedEntity) e.InvolvedEntity;
             GraphActionCollectionChangedArgs myArgs = CreateGraphAction(myCollectionEntity, LLBLGenCommon.SimpleAddRemoveType.Remove);
             myEntityObserver.GraphObserver.FireEventChildRemoved(myArgs);
 
@@ -58,19 +59,18 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         {
 
             VerifyGraphEntity(e.InvolvedEntity);
-            TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity myCollectionEntity = (TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity) e.InvolvedEntity;
+            IGraphManagedEntity myCollectionEntity = (IGraphManagedEntity) e.InvolvedEntity;
             GraphActionCollectionChangedArgs myArgs = CreateGraphAction(myCollectionEntity, LLBLGenCommon.SimpleAddRemoveType.Add);
             myEntityObserver.GraphObserver.FireEventChildAdded(myArgs);
 
         }
 
-        private GraphActionCollectionChangedArgs CreateGraphAction(TorleVio.Framework.LLBLGen.Graph.IGraphManagedEntity myCollectionEntity, LLBLGenCommon.SimpleAddRemoveType AddRemove)
+        private GraphActionCollectionChangedArgs CreateGraphAction(IGraphManagedEntity myCollectionEntity, LLBLGenCommon.SimpleAddRemoveType AddRemove)
         {
 
             // The owning entity is taken from the entity observer, so the event reports that
             // entity as the parent.
-            GraphActionCollectionChangedArgs myArgs = new GraphActionCollectionChangedArgs(myEntityObserver.Entity, myEntityToCollection, myCollectionEntity, myCollection, AddRemove);
-            return myArgs;
+            return new GraphActionCollectionChangedArgs(myEntityObserver.Entity, myEntityToCollection, myCollectionEntity, myCollection, AddRemove);
 
         }
 

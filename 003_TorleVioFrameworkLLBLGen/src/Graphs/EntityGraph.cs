@@ -318,8 +318,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         {
             // GraphManager is copied from the parent at construction. It is null for a graph built
             // without one, and reading ConcurrencyMode would then throw.
-            GraphConcurrencyMode concurrencyMode = this.GraphManager.ConcurrencyMode;
-            switch (concurrencyMode)
+            switch (this.GraphManager.ConcurrencyMode)
             {
                 case GraphConcurrencyMode.RejectChangesIfServerVersionHasChangedFirstWriteWins:
                     return ParentGraph;
@@ -333,19 +332,13 @@ namespace TorleVio.Framework.LLBLGen.Graphs
         public bool isChildOf(IGraphManagedEntity myEntity, IGraphManagedEntity myChildInQuestion)
         {
             FillRelationDictionaries();
-            if (myChildDictionary.ContainsKey(myEntity) && myChildDictionary[myEntity].Contains(myChildInQuestion))
-                return true;
-            else
-                return false;
+            return myChildDictionary.ContainsKey(myEntity) && myChildDictionary[myEntity].Contains(myChildInQuestion);
         }
 
         public bool isParentOf(IGraphManagedEntity myEntity, IGraphManagedEntity myParentInQuestion)
         {
             FillRelationDictionaries();
-            if (myParentDictionary.ContainsKey(myEntity) && myParentDictionary[myEntity].Contains(myParentInQuestion))
-                return true;
-            else
-                return false;
+            return myParentDictionary.ContainsKey(myEntity) && myParentDictionary[myEntity].Contains(myParentInQuestion);
         }
 
         /// <summary>

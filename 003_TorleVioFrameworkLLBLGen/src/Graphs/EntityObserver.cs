@@ -78,17 +78,17 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
 		private void EntityPropertyChangedHandler(object sender, PropertyChangedEventArgs e)
 		{
-			var c = (IGraphManagedEntity)sender;
+			var entity = (IGraphManagedEntity)sender;
 
 			// Property names that match a relation are parent changes; every other name is treated
 			// as a field change.
 			if (myRelations.ContainsKey(e.PropertyName))
 			{
-				ParentChangedHandler(c, e.PropertyName);
+				ParentChangedHandler(entity, e.PropertyName);
 			}
 			else
 			{
-				FieldChangedHandler(c, e.PropertyName);
+				FieldChangedHandler(entity, e.PropertyName);
 			}
 		}
 
@@ -230,14 +230,14 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
 			foreach (IEntityRelation item in myRelatedParents.Keys)
 			{
-				var e = (IGraphManagedEntity)myRelatedParents[item];
+				var parentEntity = (IGraphManagedEntity)myRelatedParents[item];
 
 				string name = item.MappedFieldName;
 
 				// Parents without a mapped field name cannot be keyed, so they are not tracked.
 				if (!string.IsNullOrEmpty(name))
 				{
-					parents.Add(item.MappedFieldName, e);
+					parents.Add(item.MappedFieldName, parentEntity);
 				}
 			}
 

@@ -132,7 +132,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
             // Walks from last to first so later changes are undone before earlier ones they may
             // depend on; e.g. with three actions the indexes run 2, 1, 0.
-            for (int i = myActions.Count-1; i >= 0; i += -1)
+            for (int i = myActions.Count-1; i >= 0; i--)
             {
                 var currentAction = myActions[i];
                 var reversedAction = CreateReversedAction(currentAction);

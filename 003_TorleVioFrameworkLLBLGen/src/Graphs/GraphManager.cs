@@ -42,14 +42,12 @@ namespace TorleVio.Framework.LLBLGen.Graphs
 
         public void SaveToWork(UnitOfWork myWork, bool refetch, bool recursive)
         {
-            UnitOfWorkContainer<UnitOfWork> w = new UnitOfWorkContainer<UnitOfWork>(myWork);
-            this.SaveToWork(w, refetch, recursive);
+            this.SaveToWork(new UnitOfWorkContainer<UnitOfWork>(myWork), refetch, recursive);
 
         }
         public void SaveToWork(UnitOfWork2 myWork, bool refetch, bool recursive)
         {
-            UnitOfWorkContainer<UnitOfWork2> w = new UnitOfWorkContainer<UnitOfWork2>(myWork);
-            this.SaveToWork(w, refetch, recursive);
+            this.SaveToWork(new UnitOfWorkContainer<UnitOfWork2>(myWork), refetch, recursive);
 
         }
         public void SaveToWork(IUnitOfWorkContainer myWork, bool refetch, bool recursive)
@@ -58,7 +56,7 @@ namespace TorleVio.Framework.LLBLGen.Graphs
             // be left out of or half-merged into the saved state.
             if (RootGraph.ChildGraphs.Count > 0) { throw new Exception("Cannot Save RootGraph, ChildGraphs are still open!"); }
 
-            GraphManagerBase.SaveGraphToWork((ISilentEntityGraph)RootGraph, myWork, refetch, recursive);
+            GraphManagerBase.SaveGraphToWork(RootGraph, myWork, refetch, recursive);
         }
 
         #endregion
