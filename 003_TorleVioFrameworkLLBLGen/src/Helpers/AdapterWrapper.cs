@@ -129,7 +129,7 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             int pageNumber = 0;
             int itemsPerPage = 0;
             int maxNumberOfItems = 0;
-            ExcludeIncludeFieldsList excludeList = (ExcludeIncludeFieldsList)null;
+            ExcludeIncludeFieldsList excludeList = null;
             fetchEntityCollection(ec, bucket, pp, sort, pageNumber, itemsPerPage, maxNumberOfItems, excludeList, adapter);
         }
 
@@ -214,35 +214,34 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         public IEntityCollection2 FetchEntityCollectionUsingFullText(IFullTextEntity entityToFetch, IPrefetchPath2 prefetch, IDataAccessAdapter adapter, ExcludeIncludeFieldsList excludefields, string fieldNameToSortBy, SortOperator sortOperator, int pageNumber, int pageSize
           , string filterString, ref int itemCount)
         {
-            SortExpression sort = SortHelper.CalculateSort(fieldNameToSortBy, (IEntity2)entityToFetch, sortOperator);
-            RelationPredicateBucket filterBucket = new RelationPredicateBucket(FullTextPredicateHelper.BuildFullTextPredicate(filterString, (IFullTextObject)entityToFetch));
-            IEntityCollection2 results = ((IEntity2)entityToFetch).GetEntityFactory().CreateEntityCollection();
+            SortExpression sort = SortHelper.CalculateSort(fieldNameToSortBy, entityToFetch, sortOperator);
+            RelationPredicateBucket filterBucket = new RelationPredicateBucket(FullTextPredicateHelper.BuildFullTextPredicate(filterString, entityToFetch));
+            IEntityCollection2 results = entityToFetch.GetEntityFactory().CreateEntityCollection();
             this.FetchEntityCollection(results, adapter, prefetch, filterBucket, sort, excludefields, pageNumber, pageSize, 0, ref itemCount);
             return results;
         }
 
 
-        public void FetchTypedViewUsingFullText(IFullTextTypedView viewToFetch, IDataAccessAdapter adapter, string fieldNameToSortBy, SortOperator sortOperator, int pagenumber, int pagesize, string filterString, ref int pageCount)
+        public void FetchTypedViewUsingFullText(IFullTextTypedView viewToFetch, IDataAccessAdapter adapter, string fieldNameToSortBy, SortOperator sortOperator, int pagenumber, int pagesize, string filterString, ref int recordCount)
         {
-            SortExpression sort = SortHelper.CalculateSort((ITypedView2)viewToFetch, fieldNameToSortBy, sortOperator);
-            RelationPredicateBucket filterBucket = new RelationPredicateBucket(FullTextPredicateHelper.BuildFullTextPredicate(filterString, (IFullTextObject)viewToFetch));
-            this.FetchTypedView(adapter, (ITypedView2)viewToFetch, filterBucket, sort, pagenumber, pagesize, 0, ref pageCount);
+            SortExpression sort = SortHelper.CalculateSort(viewToFetch, fieldNameToSortBy, sortOperator);
+            RelationPredicateBucket filterBucket = new RelationPredicateBucket(FullTextPredicateHelper.BuildFullTextPredicate(filterString, viewToFetch));
+            this.FetchTypedView(adapter, viewToFetch, filterBucket, sort, pagenumber, pagesize, 0, ref recordCount);
         }
 
-        public void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, ref int pageCount)
+        public void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, ref int recordCount)
         {
             int pageNumber = 0;
             int pageSize = 0;
             int maxNumberOfRecords = 0;
-            FetchTypedView(adapter, typedView, bucket, sort, pageNumber, pageSize, maxNumberOfRecords, ref pageCount);
+            FetchTypedView(adapter, typedView, bucket, sort, pageNumber, pageSize, maxNumberOfRecords, ref recordCount);
 
         }
 
         /// <summary>
-        /// pageCount receives the total row count from GetDbCount, not a number of pages; pass -1
-        /// to skip that query.
+        /// recordCount receives the total row count from GetDbCount; pass -1 to skip that query.
         /// </summary>
-        public void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, int pageNumber, int pageSize, int maxNumberOfRecords, ref int pageCount)
+        public void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, int pageNumber, int pageSize, int maxNumberOfRecords, ref int recordCount)
         {
             bool createdAdapter = (adapter == null);
             InitAdapter(ref adapter);
@@ -251,9 +250,9 @@ namespace TorleVio.Framework.LLBLGen.Helpers
             try
             {
                 adapter.FetchTypedView(typedView.GetFieldsInfo(), (DataTable)typedView, bucket, maxNumberOfRecords, sort, false, null, pageNumber, pageSize);
-                if (pageCount != -1)
+                if (recordCount != -1)
                 {
-                    pageCount = adapter.GetDbCount(typedView.GetFieldsInfo(), bucket);
+                    recordCount = adapter.GetDbCount(typedView.GetFieldsInfo(), bucket);
                 }
             }
             finally

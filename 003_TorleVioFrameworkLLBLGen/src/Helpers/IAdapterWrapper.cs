@@ -161,8 +161,8 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         /// <param name="pagenumber">The pagenumber.</param>
         /// <param name="pagesize">The pagesize.</param>
         /// <param name="filterString">The filter string.</param>
-        /// <param name="pageCount">The page count.</param>
-        void FetchTypedViewUsingFullText(IFullTextTypedView viewToFetch, IDataAccessAdapter adapter, string fieldNameToSortBy, SortOperator sortOperator, int pagenumber, int pagesize, string filterString, ref int pageCount);
+        /// <param name="recordCount">The record count.</param>
+        void FetchTypedViewUsingFullText(IFullTextTypedView viewToFetch, IDataAccessAdapter adapter, string fieldNameToSortBy, SortOperator sortOperator, int pagenumber, int pagesize, string filterString, ref int recordCount);
 
         /// <summary>
         /// Fetches the typed view.
@@ -171,8 +171,8 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         /// <param name="typedView">The typed view.</param>
         /// <param name="bucket">The bucket.</param>
         /// <param name="sort">The sort.</param>
-        /// <param name="pageCount">The page count.</param>
-        void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, ref int pageCount);
+        /// <param name="recordCount">The record count.</param>
+        void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, ref int recordCount);
         /// <summary>
         /// Fetches the typed view.
         /// </summary>
@@ -183,8 +183,8 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         /// <param name="pageNumber">The page number.</param>
         /// <param name="pageSize">Size of the page.</param>
         /// <param name="maxNumberOfRecords">The max number of records.</param>
-        /// <param name="pageCount">The page count.</param>
-        void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, int pageNumber, int pageSize, int maxNumberOfRecords, ref int pageCount);
+        /// <param name="recordCount">The record count.</param>
+        void FetchTypedView(IDataAccessAdapter adapter, ITypedView2 typedView, IRelationPredicateBucket bucket, ISortExpression sort, int pageNumber, int pageSize, int maxNumberOfRecords, ref int recordCount);
 
         /// <summary>
         /// Fetches the entity collection.
