@@ -18,15 +18,13 @@ namespace TorleVio.Framework.LLBLGen.Helpers
 
 
 
-            DataTable DataTableToReturn = tableToFilter;
-
             //Set up a new blank datatable...I need a to clone here because you from what I understand,
             //you can't just "Add" a row to a datatable without first defining columns.  Clone makes a new 
             //structure to spec then we winnow out the result set to the specified matches:
-            DataTable tableForDashboardUse = DataTableToReturn.Clone();
+            DataTable tableForDashboardUse = tableToFilter.Clone();
                          
             // Apply filter and get matches
-            DataRow[] foundRows = DataTableToReturn.Select(filter);
+            DataRow[] foundRows = tableToFilter.Select(filter);
 
             // The loop reads foundRows[0] before it checks its bound, so it must not start when
             // there are no matches.

@@ -22,9 +22,7 @@ namespace TorleVio.Framework.LLBLGen.Helpers
                         
             // Builds "LeftOperand IN (SELECT setField ...)", or NOT IN when negate is true. It
             // uses no expressions or aliases, an empty alias string, a row limit of 0 and no sort.
-            FieldCompareSetPredicate myInPredicate = new FieldCompareSetPredicate(LeftOperand, null, setField, null, SetOperator.In, InnerSelectPredicate, relations, String.Empty, 0, null, negate, null);
-
-            return myInPredicate;
+            return new FieldCompareSetPredicate(LeftOperand, null, setField, null, SetOperator.In, InnerSelectPredicate, relations, String.Empty, 0, null, negate, null);
         }
 
 

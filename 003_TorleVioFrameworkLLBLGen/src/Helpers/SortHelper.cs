@@ -11,7 +11,7 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         public static SortExpression CalculateSort(ITypedView2 typedView, string fieldName, SortOperator direction)
         {
             SortExpression expression = null;
-            if (!(fieldName == string.Empty) && fieldName != null)
+            if (fieldName != string.Empty && fieldName != null)
             {
                 expression = new SortExpression();
                 // The field must exist in the typed view and be an EntityField2, or the cast
@@ -27,7 +27,7 @@ namespace TorleVio.Framework.LLBLGen.Helpers
         public static SortExpression CalculateSort(string fieldName, IEntity2 entity, SortOperator direction)
         {
             SortExpression expression = null;
-            if (!(fieldName == string.Empty) && fieldName != null)
+            if (fieldName != string.Empty && fieldName != null)
             {
                 expression = new SortExpression();
                 EntityField2 sortField = (EntityField2)entity.Fields[fieldName];

@@ -19,31 +19,31 @@ namespace TorleVio.Framework.LLBLGen.Helpers.Predicates
                 return null;
             }
 
-            PredicateExpression subExpresion = new PredicateExpression();
+            PredicateExpression subExpression = new PredicateExpression();
             string strippedValue = string.Empty;
 
             //Any fields that end with * will be built and included in the predicate for searching.
             StringParametersHelper.BuildPredicatesForParametersFromSearchText(
-                fullTextSearchValue, subExpresion, ref  strippedValue, mappingCollection);
+                fullTextSearchValue, subExpression, ref  strippedValue, mappingCollection);
 
             // When only parameter tokens were given, the result holds just those predicates with
             // no full-text search.
             if (strippedValue != string.Empty)
             {
                 //There is an actual full text search value in the search field          
-                subExpresion.AddWithAnd(GenerateFullTextPredicate(strippedValue, columnsToFilter));
+                subExpression.AddWithAnd(GenerateFullTextPredicate(strippedValue, columnsToFilter));
             }
 
-            return subExpresion;
+            return subExpression;
         }
 
         /// <summary>
         /// Shortcut that takes the parameter maps and searched columns from the full-text object.
         /// </summary>
         public static IPredicateExpression BuildFullTextPredicate(string fullTextSearchValue,
-            IFullTextObject typedView)
+            IFullTextObject fullTextObject)
         {
-            return BuildFullTextPredicate(fullTextSearchValue, typedView.Perameters, typedView.FullTextFieldsToIncludeInAutoQuery);
+            return BuildFullTextPredicate(fullTextSearchValue, fullTextObject.Perameters, fullTextObject.FullTextFieldsToIncludeInAutoQuery);
         }
 
         internal static IPredicateExpression GenerateFullTextPredicate(string searchText, IList<IEntityFieldCore> columnsToFilter)
