@@ -19,14 +19,14 @@ namespace TorleVio.Framework.LLBLGen.Contrivance
             if (calcEntity.ContrivanceManager == null)
                 throw new Exception("ContrivanceManager is null.  Please check if dependency injection is functional.");
 
-            info.AddValue("EntityContrivanceManager", calcEntity.ContrivanceManager);
+            info.AddValue(gcConstants.ContrivanceManager, calcEntity.ContrivanceManager);
         }
 
         public static void DeserializingEntity(IContrivableEntity calcEntity, SerializationInfo info, StreamingContext context)
         {
             // The key must match the one written in SerializingEntity; a missing key throws
             // SerializationException.
-            calcEntity.ContrivanceManager = (ContrivanceManager)info.GetValue("EntityContrivanceManager", typeof(ContrivanceManager));
+            calcEntity.ContrivanceManager = (ContrivanceManager)info.GetValue(gcConstants.ContrivanceManager, typeof(ContrivanceManager));
         }
     }
 }

@@ -52,16 +52,16 @@ namespace TorleVio.Framework.LLBLGen.Contrivance
             filter.Relations.Add(relation);
 
             //apply our Primary keys
-            object entityField = null;
+            object keyValue = null;
             // Only a non-contrived start entity can supply real key values for the filter.
             if (!IsContrived)
             {
-                foreach (IEntityFieldCore field in ((IEntity2)startEntity).PrimaryKeyFields)
+                foreach (IEntityFieldCore field in startEntity.PrimaryKeyFields)
                 {
-                    entityField = LLBLGenCommon.GetEntityField((IEntityCore)startEntity, field.FieldIndex).CurrentValue;
+                    keyValue = LLBLGenCommon.GetEntityField(startEntity, field.FieldIndex).CurrentValue;
                     // Each key field is matched against the start entity's current value, so an
                     // unsaved entity's key gives the filter whatever it currently holds.
-                    filter.PredicateExpression.Add((EntityField2)field == entityField);
+                    filter.PredicateExpression.Add((EntityField2)field == keyValue);
                 }
             }
             else
@@ -71,7 +71,7 @@ namespace TorleVio.Framework.LLBLGen.Contrivance
 
             // The returned table is not read; the call is made so the generator records the SQL
             // that is taken next.
-            DataTable dt = DynamicListHelper.GetIDsFromRelatedEntity(filter, generator);
+            DynamicListHelper.GetIDsFromRelatedEntity(filter, generator);
 
             string fieldName = LLBLGenCommon.GetPrimaryKeyFieldName(relation);
             
