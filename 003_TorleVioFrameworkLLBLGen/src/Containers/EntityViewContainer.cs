@@ -101,7 +101,7 @@ namespace TorleVio.Framework.LLBLGen.Containers
 
 		IEntityCollectionCore IEntityViewContainer.RelatedCollection
 		{
-			get { return (IEntityCollectionCore)(myViewType == LLBLGenCommon.DataAccessType.SelfServicing ? (object)this.EntityView1.RelatedCollection : this.EntityView2.RelatedCollection); }
+			get { return myViewType == LLBLGenCommon.DataAccessType.SelfServicing ? (IEntityCollectionCore)this.EntityView1.RelatedCollection : this.EntityView2.RelatedCollection; }
 		}
 
 		public ISortExpression Sorter

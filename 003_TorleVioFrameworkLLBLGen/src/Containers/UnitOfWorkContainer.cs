@@ -120,7 +120,7 @@ namespace TorleVio.Framework.LLBLGen.Containers
             }
             else
             {
-                this.UnitOfWork2.AddForSave((IEntity2)myEntity, (IPredicateExpression)null, refetch, recursive);
+                this.UnitOfWork2.AddForSave((IEntity2)myEntity, null, refetch, recursive);
             }
         }
 

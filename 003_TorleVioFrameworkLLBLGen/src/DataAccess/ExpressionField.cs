@@ -7,6 +7,6 @@ namespace TorleVio.Framework.LLBLGen.DataAccess
     /// </summary>
     public class ExpressionField : EntityField2
     {
-        public ExpressionField(string name, IExpression expressonToUse) : base(name, expressonToUse) { }
+        public ExpressionField(string name, IExpression expressionToUse) : base(name, expressionToUse) { }
     }
 }

@@ -60,8 +60,8 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
             // After renumbering, with start 0, moving index 2 up gives it 1 and the previous
             // entity 2.
             int tempOrderNumber = GetSortOrder(myEntity);
-            int nextOrderNumber = GetSortOrder(prevEntity);
-            SetSortOrder(myEntity, nextOrderNumber);
+            int prevOrderNumber = GetSortOrder(prevEntity);
+            SetSortOrder(myEntity, prevOrderNumber);
             SetSortOrder(prevEntity, tempOrderNumber);
             OnEntityMoved(myEntity);
         }
@@ -98,13 +98,13 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
         }
         private void SetSortOrder(TEntity myEntity, int value)
         {
-            myEntity.SetNewFieldValue(SortField.Name, GetIntegerType(value));
+            myEntity.SetNewFieldValue(SortField.Name, ConvertToSortFieldType(value));
         }
         /// <summary>
         /// Boxes the value as the field's exact CLR type, since SetNewFieldValue expects the
         /// field's own type; other types throw here.
         /// </summary>
-        private object GetIntegerType(int myValue)
+        private object ConvertToSortFieldType(int myValue)
         {
             if (ReferenceEquals(SortField.DataType, typeof(int))) return myValue;
             else if (ReferenceEquals(SortField.DataType, typeof(Int16))) return (short)myValue;
@@ -120,7 +120,7 @@ namespace TorleVio.Framework.LLBLGen.UnOrganized
         /// </summary>
         private int GetSortOrder(TEntity myEntity)
         {
-            IEntityFieldCore sortField = (IEntityFieldCore)myEntity.Fields[SortField.FieldIndex];
+            IEntityFieldCore sortField = myEntity.Fields[SortField.FieldIndex];
             if (sortField.CurrentValue == null)
             {
                 return 0;
