@@ -336,8 +336,8 @@ namespace TorleVio.Framework.LLBLGen
             string existingDalEntityNamespace = existingDalEntityType.Namespace;
             string newFullEntityName = string.Format("{0}.{1}", existingDalEntityNamespace, entityName);
             // Assembly.GetType returns null when no type has that full name.
-            Type newDolEntityType = existingDalEntityType.Assembly.GetType(newFullEntityName);
-            IEntity2 myNewEntity = (IEntity2)Activator.CreateInstance(newDolEntityType);
+            Type newDalEntityType = existingDalEntityType.Assembly.GetType(newFullEntityName);
+            IEntity2 myNewEntity = (IEntity2)Activator.CreateInstance(newDalEntityType);
             return myNewEntity;
         }
 
@@ -389,10 +389,10 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static IEntityCore CreateEntity(Type TEntity)
         {
-            IEntityCore EntityToReturnIfSuccess = null;
+            IEntityCore tempEntity = null;
             try
             {
-                EntityToReturnIfSuccess = (IEntityCore)System.Activator.CreateInstance(TEntity);
+                tempEntity = (IEntityCore)System.Activator.CreateInstance(TEntity);
             }
             catch (Exception ex)
             {
@@ -402,9 +402,9 @@ namespace TorleVio.Framework.LLBLGen
             // The first instance is only used to reach its factory. The entity that is returned
             // comes from the factory, so it is set up the way the generated code sets up new
             // entities.
-            IEntityCore returnEntity = GetEntityFactoryCore(EntityToReturnIfSuccess).Create();
+            IEntityCore returnEntity = GetEntityFactoryCore(tempEntity).Create();
 
-            EntityToReturnIfSuccess = null;
+            tempEntity = null;
             return returnEntity;
         }
 
@@ -2228,10 +2228,10 @@ namespace TorleVio.Framework.LLBLGen
             IEntityFieldCore pkField = GetPrimaryKeyField(myEntity);
 
             pkField.IsNull = true;
-            bool NULLEntityIsNew = true;
+            bool clearForeignKeys = true;
             // Related entities are detached before the fields are nulled, so FKs on loaded
             // children are cleared while the relations can still be found.
-            RemoveAllRelatedEntities(myEntity, true, NULLEntityIsNew);
+            RemoveAllRelatedEntities(myEntity, true, clearForeignKeys);
             IEntityFieldCore f;
             foreach (object field in myEntity.Fields)
             {
@@ -2299,8 +2299,8 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static void DeleteEntity(IEntity2 myEntity, bool argInMemoryDelete, IDataAccessAdapter myAdapter, IEntityCollectionCore CollectionToRemoveFrom)
         {
-            bool EntityIsNew = true;
-            RemoveFromAllParents((IEntityCore)myEntity, false, EntityIsNew);
+            bool clearForeignKeys = true;
+            RemoveFromAllParents((IEntityCore)myEntity, false, clearForeignKeys);
             if (CollectionToRemoveFrom != null && CollectionHelper.Contains(CollectionToRemoveFrom, myEntity)) CollectionHelper.Remove(CollectionToRemoveFrom, myEntity);
             if (!argInMemoryDelete) myAdapter.DeleteEntity(myEntity);
         }
@@ -2318,8 +2318,8 @@ namespace TorleVio.Framework.LLBLGen
 
         private static void DeleteEntityInMemory(IEntityCore myEntity, IEntityCollectionCore CollectionToRemoveFrom)
         {
-            bool EntityIsNew = true;
-            RemoveFromAllParents(myEntity, false, EntityIsNew);
+            bool clearForeignKeys = true;
+            RemoveFromAllParents(myEntity, false, clearForeignKeys);
             if (CollectionToRemoveFrom != null && CollectionHelper.Contains(CollectionToRemoveFrom, myEntity)) CollectionHelper.Remove(CollectionToRemoveFrom, myEntity);
         }
 
@@ -2413,8 +2413,8 @@ namespace TorleVio.Framework.LLBLGen
                 }
             }
 
-            bool myEntityIsNew = true;
-            RemoveFromAllParents(myRootEntity, AlsoRemoveFromRemovedEntitiesTrackers, myEntityIsNew);
+            bool clearForeignKeys = true;
+            RemoveFromAllParents(myRootEntity, AlsoRemoveFromRemovedEntitiesTrackers, clearForeignKeys);
             if (argParentEntityCollectionToRemoveFrom != null)
             {
                 CollectionHelper.Remove(argParentEntityCollectionToRemoveFrom, myRootEntity);
