@@ -110,9 +110,7 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static DataAccessType GetDataAccessType<TEntity>(CollectionCore<TEntity> myCollection) where TEntity : class, IEntityCore
         {
-            // The cast to object is needed so the is-test compiles against the generic
-            // CollectionCore type.
-            if ((object)myCollection is IEntityCollection) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
+            if (myCollection is IEntityCollection) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
         }
         public static DataAccessType GetDataAccessType(IEntityCollectionCore myCollection)
         {
@@ -129,13 +127,13 @@ namespace TorleVio.Framework.LLBLGen
         }
         public static DataAccessType GetDataAccessType<TEntity>() where TEntity : IEntityCore
         {
-            IEntityCore myEntity = (IEntityCore)CreateEntity<TEntity>();
+            IEntityCore myEntity = CreateEntity<TEntity>();
             // Anything that is not a SelfServicing IEntity is treated as Adapter.
             if (myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
         }
         public static DataAccessType GetDataAccessType<TEntity>(TEntity myEntity) where TEntity : IEntityCore
         {
-            if ((object)myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
+            if (myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
         }
 
         /// <summary>
@@ -296,8 +294,7 @@ namespace TorleVio.Framework.LLBLGen
         public static EntityCollectionBase<TEntity> CreateEntityCollection<TEntity>() where TEntity : EntityBase
         {
             TEntity myEntity = CreateEntity<TEntity>();
-            EntityCollectionBase<TEntity> myCollection = (EntityCollectionBase<TEntity>)myEntity.GetEntityFactory().CreateEntityCollection();
-            return myCollection;
+            return (EntityCollectionBase<TEntity>)myEntity.GetEntityFactory().CreateEntityCollection();
         }
 
         public static IEntityCollection CreateEntityCollection(EntityBase myEntity)
@@ -308,8 +305,7 @@ namespace TorleVio.Framework.LLBLGen
         public static EntityCollectionBase2<TEntity> CreateEntityCollection2<TEntity>() where TEntity : EntityBase2
         {
             TEntity myEntity = CreateEntity<TEntity>();
-            EntityCollectionBase2<TEntity> myCollection = (EntityCollectionBase2<TEntity>)myEntity.GetEntityFactory().CreateEntityCollection();
-            return myCollection;
+            return (EntityCollectionBase2<TEntity>)myEntity.GetEntityFactory().CreateEntityCollection();
         }
 
         public static IEntityCollection2 CreateEntityCollection2(EntityBase2 myEntity)
@@ -322,8 +318,7 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static TEntity CreateEntity<TEntity>(TEntity myEntity) where TEntity : IEntityCore
         {
-            TEntity ConcreteEntity = (TEntity)CreateEntity(typeof(TEntity));
-            return ConcreteEntity;
+            return (TEntity)CreateEntity(typeof(TEntity));
         }
 
         /// <summary>
@@ -337,8 +332,7 @@ namespace TorleVio.Framework.LLBLGen
             string newFullEntityName = string.Format("{0}.{1}", existingDalEntityNamespace, entityName);
             // Assembly.GetType returns null when no type has that full name.
             Type newDalEntityType = existingDalEntityType.Assembly.GetType(newFullEntityName);
-            IEntity2 myNewEntity = (IEntity2)Activator.CreateInstance(newDalEntityType);
-            return myNewEntity;
+            return (IEntity2)Activator.CreateInstance(newDalEntityType);
         }
 
         public static IEntityFactoryCore CreateEntityFactory(IEntityCore entity)
@@ -359,8 +353,7 @@ namespace TorleVio.Framework.LLBLGen
             entityNamespace = entityNamespace.Replace("EntityClasses", "HelperClasses");
             string infoProviderTypeName = "InheritanceInfoProviderSingleton";
             Type providerType = entityTypeFromDAL.Assembly.GetType(string.Format("{0}.{1}", entityNamespace, infoProviderTypeName));
-            IInheritanceInfoProvider infoProvider = (IInheritanceInfoProvider)ReflectionHelper.GetSharedMethodValue(providerType, "GetInstance", null);
-            return infoProvider;
+            return (IInheritanceInfoProvider)ReflectionHelper.GetSharedMethodValue(providerType, "GetInstance", null);
         }
 
         /// <summary>
@@ -550,13 +543,11 @@ namespace TorleVio.Framework.LLBLGen
             object emptyFields = Activator.CreateInstance(Fields);
             Dictionary<string, IEntityFieldCore> emptyFieldsDictionary = ReflectionHelper.GetAllReadableValues<IEntityFieldCore>(emptyFields);
             List<IEntityFieldCore> myNewList = new List<IEntityFieldCore>();
-            bool includeField = false;
             foreach (IEntityFieldCore f in emptyFieldsDictionary.Values)
             {
                 // GetEntityFields builds a new list on each pass. Changing it affects only this
                 // call's result.
-                includeField = !ContainsEntityField(f, GetEntityFields(myEntity));
-                if (includeField) myNewList.Add(f);
+                if (!ContainsEntityField(f, GetEntityFields(myEntity))) myNewList.Add(f);
             }
 
             // An empty result is treated as a setup error, so an entity that implements this but
@@ -599,9 +590,7 @@ namespace TorleVio.Framework.LLBLGen
         public static IEntityCore GetEntityInGraph(IEntityCore myEntityToFind, IEntityCore myEntityGraphToSearch, CloneMatchLevel myCloneMatchLevel)
         {
             IList<IEntityCore> myEntityList = GetEntitiesInGraph(myEntityGraphToSearch);
-            IEntityCore fe = GetEntityInCollection((IList)myEntityList, myEntityToFind, myCloneMatchLevel);
-
-            return fe;
+            return GetEntityInCollection((IList)myEntityList, myEntityToFind, myCloneMatchLevel);
         }
 
         public static Exception CommitTransaction(IDataAccessAdapter myAdapter)
@@ -995,9 +984,8 @@ namespace TorleVio.Framework.LLBLGen
         }
         public static bool ContainsEquivalentRelation(IEntityRelation myRelation, List<IEntityRelation> myRelations)
         {
-            IEntityRelation myMatchingRelation = GetEquivalentRelation(myRelation, (IList<IEntityRelation>)myRelations);
-            if (myMatchingRelation != null) return true;
-            return false;
+            IEntityRelation myMatchingRelation = GetEquivalentRelation(myRelation, myRelations);
+            return myMatchingRelation != null;
         }
 
         public static IEntityRelation GetEquivalentRelation(IEntityRelation myRelation, IList<IEntityRelation> myRelations)
@@ -1115,8 +1103,7 @@ namespace TorleVio.Framework.LLBLGen
         public static IEntityCore CreateEntityUsingRelation(IEntityRelation StartToNewEntityRelation, Type AnyEntityInAssembly)
         {
             Type myEntityType = GetRelationEndEntityType(StartToNewEntityRelation, AnyEntityInAssembly);
-            IEntityCore myEntity = (IEntityCore)System.Activator.CreateInstance(myEntityType);
-            return myEntity;
+            return (IEntityCore)System.Activator.CreateInstance(myEntityType);
         }
         public static IEntityCollectionCore GetRelatedEntityCollection(IEntityCore myRootEntity, IEntityRelation EntityToRelatedEntity)
         {
@@ -1295,7 +1282,7 @@ namespace TorleVio.Framework.LLBLGen
                     // during the loop.
                     IEntityCollectionCore disconnectedTestCollection = GetEntityCollectionCoreDisconnected(childCollection);
                     List<IEntityCore> newlyRemovedEntities = new List<IEntityCore>();
-                    foreach (object e in (IEnumerable)disconnectedTestCollection)
+                    foreach (object e in disconnectedTestCollection)
                     {
                         IEntityCore myEntity = (IEntityCore)e;
                         CollectionHelper.Remove(childCollection, myEntity);
@@ -1307,8 +1294,7 @@ namespace TorleVio.Framework.LLBLGen
                     {
                         foreach (IEntityCore nre in newlyRemovedEntities)
                         {
-                            IEntityCore myEntity = nre;
-                            CollectionHelper.Remove(rt, myEntity);
+                            CollectionHelper.Remove(rt, nre);
                         }
                     }
                 }
@@ -1357,7 +1343,7 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static void RemoveFromAllParents(IEntityCollectionCore myEntities, bool AlsoRemoveFromRemovedEntitesTracker)
         {
-            foreach (IEntityCore e in (IEnumerable)GetEntityCollectionCoreDisconnected(myEntities))
+            foreach (IEntityCore e in GetEntityCollectionCoreDisconnected(myEntities))
             {
                 RemoveFromAllParents(e, AlsoRemoveFromRemovedEntitesTracker, false);
             }
@@ -1444,7 +1430,7 @@ namespace TorleVio.Framework.LLBLGen
         {
 
             if (myFields1 == null || myFields2 == null) return false;
-            if (!(myFields1.Count == myFields2.Count)) return false;
+            if (myFields1.Count != myFields2.Count) return false;
 
             bool matched = true;
             bool atLeastOneNotNull = false;
@@ -1512,11 +1498,11 @@ namespace TorleVio.Framework.LLBLGen
                 StructureMatch = StructureMatch && myField1.Scale == myField2.Scale;
             }
 
-            if (!(FieldMatchLevel == EntityFieldMatchLevel.AllExceptValues))
+            if (FieldMatchLevel != EntityFieldMatchLevel.AllExceptValues)
             {
                 // Nulls count as equal only when non-null values are not required.
                 StructureMatch = StructureMatch && ValuesMatch(myField1.CurrentValue, myField2.CurrentValue, !RequireNotNullValue);
-                if (!(FieldMatchLevel == EntityFieldMatchLevel.CurrentValuesOnly))
+                if (FieldMatchLevel != EntityFieldMatchLevel.CurrentValuesOnly)
                 {
                     StructureMatch = StructureMatch && object.Equals(myField1.DbValue, myField2.DbValue);
                 }
@@ -1543,14 +1529,7 @@ namespace TorleVio.Framework.LLBLGen
         {
             if (myValue1 == null && myValue2 == null)
             {
-                if (AllowNulls)
-                {
-                    return true;
-                }
-                else
-                {
-                    return false;
-                }
+                return AllowNulls;
             }
             else if (myValue1 == null && myValue2 != null || myValue1 != null && myValue2 == null)
             {
@@ -1619,7 +1598,7 @@ namespace TorleVio.Framework.LLBLGen
         public static bool EntityHasClone(IEntityCollectionCore myCollection, IEntityCore myEntity)
         {
             IEntityCore myOriginal = GetEntityInCollection((IList)myCollection, myEntity, CloneMatchLevel.ClonedObjectID | CloneMatchLevel.SamePrimaryKey);
-            if (myOriginal != null) return true; else return false;
+            return myOriginal != null;
         }
 
         public static IEntityCore GetEntityInCollection(IEntityViewContainer myView, IEntityCore myEntity)
@@ -1714,7 +1693,7 @@ namespace TorleVio.Framework.LLBLGen
                 // Create a collection of that type
                 IEntityCollection myCollection = myEntity.GetEntityFactory().CreateEntityCollection();
                 // retrieve the primary key field name for this collection
-                IEntityField myEntityField = (IEntityField)GetPrimaryKeyField((IEntityCollectionCore)myCollection);
+                IEntityField myEntityField = (IEntityField)GetPrimaryKeyField(myCollection);
 
                 // get the value of the primary key field for the incoming source entity
                 object PKValue = ((IEntityCore)myEntity).GetFieldByName(myEntityField.Name).DbValue;
@@ -1849,8 +1828,7 @@ namespace TorleVio.Framework.LLBLGen
             string collectionClassName = GetCollectionClassName(myClassName);
             Type collectionType = Type.GetType(argDataObjectsAssemblyName + ".CollectionClasses." + collectionClassName + ", " + argDataObjectsAssemblyName);
             System.Reflection.ConstructorInfo collectionConstructor = collectionType.GetConstructor(new Type[] { });
-            IEntityCollectionCore myCollectionCore = (IEntityCollectionCore)collectionConstructor.Invoke(null);
-            return myCollectionCore;
+            return (IEntityCollectionCore)collectionConstructor.Invoke(null);
         }
         /// <summary>
         /// Only parent relations are searched. A parent relation with a composite FK throws even
@@ -1999,8 +1977,7 @@ namespace TorleVio.Framework.LLBLGen
             System.ComponentModel.PropertyDescriptorCollection availableProperties = System.ComponentModel.TypeDescriptor.GetProperties(myEntityType);
             System.ComponentModel.PropertyDescriptor descr = availableProperties.Find(propertyName, false);
             if (descr == null) throw new Exception("Could not find PropertyName: " + propertyName + " on EntityType: " + myEntityType.Name);
-            EntityProperty myProperty = new EntityProperty(descr);
-            return myProperty;
+            return new EntityProperty(descr);
         }
 
         public static IEntityFieldCore CreateEntityField(Type myEntityType, string myFieldName)
@@ -2021,12 +1998,11 @@ namespace TorleVio.Framework.LLBLGen
         }
         public static IFieldInfo CreateEntityFieldInfoClone(IEntityFieldCore myField)
         {
-            FieldInfo f = new FieldInfo(myField.Name, myField.ContainingObjectName,
+            return new FieldInfo(myField.Name, myField.ContainingObjectName,
                                         myField.DataType, myField.IsPrimaryKey,
                                         myField.IsForeignKey, myField.IsReadOnly,
                                         myField.IsNullable, myField.FieldIndex,
                                         myField.MaxLength, myField.Scale, myField.Precision);
-            return f;
         }
         /// <summary>
         /// Builds field info by reflecting over a member of the entity type, so it works for
@@ -2068,8 +2044,7 @@ namespace TorleVio.Framework.LLBLGen
                 nullable = true;
             }
 
-            FieldInfo myFieldInfo = new FieldInfo(myFieldName, myEntityType.Name.Replace("Entity", ""), RequestedFieldType, false, false, readOnly, nullable, 0, 0, 0, 0);
-            return myFieldInfo;
+            return new FieldInfo(myFieldName, myEntityType.Name.Replace("Entity", ""), RequestedFieldType, false, false, readOnly, nullable, 0, 0, 0, 0);
         }
         /// <summary>
         /// Comparing a field with itself through the overloaded == builds a predicate, not a bool,
@@ -2151,12 +2126,12 @@ namespace TorleVio.Framework.LLBLGen
                 myCollections.Add(myCollection);
             }
 
-            return CompactEntitiesIntoEntityCollectionsByEntityType((IList<IEntityCollectionCore>)myCollections);
+            return CompactEntitiesIntoEntityCollectionsByEntityType(myCollections);
         }
 
         public static Dictionary<string, IEntityCollectionCore> CompactEntitiesIntoEntityCollectionsByEntityType(IEntityCollectionCore myEntityCollection)
         {
-            return CompactEntitiesIntoEntityCollectionsByEntityType((IList<IEntityCollectionCore>)new List<IEntityCollectionCore>(new IEntityCollectionCore[] { myEntityCollection }));
+            return CompactEntitiesIntoEntityCollectionsByEntityType(new List<IEntityCollectionCore>(new IEntityCollectionCore[] { myEntityCollection }));
         }
 
         /// <summary>
@@ -2187,7 +2162,7 @@ namespace TorleVio.Framework.LLBLGen
                 foreach (IEntityCollectionCore coll in myCompactedCollections[myCurrentEntityName])
                 {
                     myCurrentCollection = coll;
-                    foreach (IEntityCore thisEntity in (IEnumerable)myCurrentCollection)
+                    foreach (IEntityCore thisEntity in myCurrentCollection)
                     {
                         if (!CollectionHelper.Contains(myNewCollection, thisEntity))
                         {
@@ -2265,13 +2240,12 @@ namespace TorleVio.Framework.LLBLGen
         public static bool isNULLEntity(IEntityCore myEntity)
         {
             IEntityFieldCore myPKField = GetPrimaryKeyField(myEntity);
-            if (myPKField.CurrentValue == null && !myEntity.IsNew) return true;
-            return false;
+            return myPKField.CurrentValue == null && !myEntity.IsNew;
         }
 
         public static bool ContainsNULLEntity(IEntityCollectionCore myCollection)
         {
-            foreach (IEntityCore e in (IEnumerable)myCollection)
+            foreach (IEntityCore e in myCollection)
             {
                 if (isNULLEntity(e)) return true;
             }
@@ -2280,7 +2254,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static IEntityCore GetNULLEntity(IEntityCollectionCore myCollection)
         {
-            foreach (IEntityCore e in (IEnumerable)myCollection)
+            foreach (IEntityCore e in myCollection)
             {
                 if (isNULLEntity(e)) return e;
             }
@@ -2289,7 +2263,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static void DeleteEntity(IEntity2 myEntity, bool argInMemoryDelete, IDataAccessAdapter myAdapter)
         {
-            DeleteEntity(myEntity, argInMemoryDelete, myAdapter, (IEntityCollectionCore)null);
+            DeleteEntity(myEntity, argInMemoryDelete, myAdapter, null);
         }
 
         /// <summary>
@@ -2300,14 +2274,14 @@ namespace TorleVio.Framework.LLBLGen
         public static void DeleteEntity(IEntity2 myEntity, bool argInMemoryDelete, IDataAccessAdapter myAdapter, IEntityCollectionCore CollectionToRemoveFrom)
         {
             bool clearForeignKeys = true;
-            RemoveFromAllParents((IEntityCore)myEntity, false, clearForeignKeys);
+            RemoveFromAllParents(myEntity, false, clearForeignKeys);
             if (CollectionToRemoveFrom != null && CollectionHelper.Contains(CollectionToRemoveFrom, myEntity)) CollectionHelper.Remove(CollectionToRemoveFrom, myEntity);
             if (!argInMemoryDelete) myAdapter.DeleteEntity(myEntity);
         }
 
         public static void DeleteEntity(IEntity myEntity, bool argInMemoryDelete)
         {
-            DeleteEntity(myEntity, argInMemoryDelete, (IEntityCollectionCore)null);
+            DeleteEntity(myEntity, argInMemoryDelete, null);
         }
 
         public static void DeleteEntity(IEntity myEntity, bool argInMemoryDelete, IEntityCollectionCore CollectionToRemoveFrom)
@@ -2325,7 +2299,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static void DeleteEntityCollection(IEntityCollection myCollection, bool argInMemoryDelete)
         {
-            DeleteEntityCollection(myCollection, argInMemoryDelete, (IEntityCollectionCore)null);
+            DeleteEntityCollection(myCollection, argInMemoryDelete, null);
         }
 
         /// <summary>
@@ -2337,7 +2311,7 @@ namespace TorleVio.Framework.LLBLGen
         {
             IEntityCollection myEntities = (IEntityCollection)GetEntityCollectionCoreDisconnected(myCollection);
             ((ITransactionalElement)myEntities).Transaction = ((ITransactionalElement)myCollection).Transaction;
-            foreach (IEntityCore e in (IEnumerable)myEntities)
+            foreach (IEntityCore e in myEntities)
             {
                 DeleteEntityInMemory(e, CollectionToRemoveFrom);
             }
@@ -2346,13 +2320,13 @@ namespace TorleVio.Framework.LLBLGen
 
         public static void DeleteEntityCollection(IEntityCollection2 myCollection, bool argInMemoryDelete, IDataAccessAdapter myAdapter)
         {
-            DeleteEntityCollection(myCollection, argInMemoryDelete, myAdapter, (IEntityCollectionCore)null);
+            DeleteEntityCollection(myCollection, argInMemoryDelete, myAdapter, null);
         }
 
         public static void DeleteEntityCollection(IEntityCollection2 myCollection, bool argInMemoryDelete, IDataAccessAdapter myAdapter, IEntityCollectionCore CollectionToRemoveFrom)
         {
             IEntityCollection2 myEntities = (IEntityCollection2)GetEntityCollectionCoreDisconnected(myCollection);
-            foreach (IEntityCore e in (IEnumerable)myEntities)
+            foreach (IEntityCore e in myEntities)
             {
                 DeleteEntityInMemory(e, CollectionToRemoveFrom);
             }
@@ -2381,7 +2355,7 @@ namespace TorleVio.Framework.LLBLGen
             // The loop runs over a snapshot because each cascade step removes items from the live
             // collection.
             IEntityCollectionCore c = GetEntityCollectionCoreDisconnected(myCollection);
-            foreach (IEntityCore myEntity in (IEnumerable)c)
+            foreach (IEntityCore myEntity in c)
             {
                 CascadeDeleteInMemory(myEntity, myCollection, AlsoRemoveFromRemovedEntitiesTrackers);
             }
@@ -2389,7 +2363,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static void CascadeDeleteInMemory(IEntityCore myRootEntity)
         {
-            CascadeDeleteInMemory(myRootEntity, (IEntityCollectionCore)null);
+            CascadeDeleteInMemory(myRootEntity, null);
         }
         public static void CascadeDeleteInMemory(IEntityCore myRootEntity, IEntityCollectionCore argParentEntityCollectionToRemoveFrom)
         {
@@ -2452,7 +2426,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static bool isInteger(object myValue)
         {
-            if (myValue is int || myValue is short || myValue is int || myValue is long) return true; else return false;
+            return myValue is int || myValue is short || myValue is long;
         }
 
         /// <summary>
@@ -2534,7 +2508,7 @@ namespace TorleVio.Framework.LLBLGen
         public static IList<IEntityCore> GetEntitiesInGraph(IEntityCollectionCore argEntityCollection)
         {
             List<IEntityCore> returnEntities = new List<IEntityCore>();
-            foreach (IEntityCore Entity in (IEnumerable)argEntityCollection)
+            foreach (IEntityCore Entity in argEntityCollection)
             {
                 IList<IEntityCore> entitiesFromEntity = GetEntitiesInGraph(Entity);
                 foreach (IEntityCore eFE in entitiesFromEntity)
@@ -2566,7 +2540,7 @@ namespace TorleVio.Framework.LLBLGen
 
         public static Type GetEntityType(IEntityCollectionCore myCollection)
         {
-            return GetEntityType(myCollection, (IEntityCore)null);
+            return GetEntityType(myCollection, null);
         }
         public static Type GetEntityType(IEntityCollectionCore myCollection, IEntityCore AnyEntityInAssembly)
         {
@@ -2603,8 +2577,7 @@ namespace TorleVio.Framework.LLBLGen
             {
                 throw new ArgumentException("Passed EntityField is from ORMSupportClasses, not your data project!  Please pass an Entity that is in the Assembly you are looking to use.");
             }
-            Type myReturnType = asm.GetType(ns.Replace(classesFolder, "EntityClasses." + myEntityField.ContainingObjectName));
-            return myReturnType;
+            return asm.GetType(ns.Replace(classesFolder, "EntityClasses." + myEntityField.ContainingObjectName));
         }
 
         public static Type GetEntityType(IFieldInfo myEntityField, IEntityCore AnyEntityInAssembly)
@@ -2668,12 +2641,12 @@ namespace TorleVio.Framework.LLBLGen
         }
         public static DataAccessType GetEntityClassType<TEntity>() where TEntity : IEntityCore
         {
-            IEntityCore myEntity = (IEntityCore)CreateEntity<TEntity>();
+            IEntityCore myEntity = CreateEntity<TEntity>();
             if (myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
         }
         public static DataAccessType GetEntityClassType<TEntity>(TEntity myEntity) where TEntity : IEntityCore
         {
-            if ((object)myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
+            if (myEntity is IEntity) return DataAccessType.SelfServicing; else return DataAccessType.Adapter;
         }
 
         public static Type GetHelperFieldsType(IEntityCore myEntity)
@@ -2742,8 +2715,7 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static PredicateExpression CreateEntityFilter<TEntity>(TEntity myEntity) where TEntity : IEntityCore
         {
-            FilterListType param1 = FilterListType.Blacklist;
-            return CreateEntityFilter<TEntity>(myEntity, param1);
+            return CreateEntityFilter<TEntity>(myEntity, FilterListType.Blacklist);
         }
 
         /// <summary>
@@ -2752,8 +2724,7 @@ namespace TorleVio.Framework.LLBLGen
         /// <param name="myFilterType">Whether to Exclude (Blacklist) or Include (Whitelist) the Entity.</param>
         public static PredicateExpression CreateEntityFilter<TEntity>(TEntity myEntity, FilterListType myFilterType) where TEntity : IEntityCore
         {
-            CloneMatchLevel param2 = CloneMatchLevel.AnyMatch;
-            return CreateEntityFilter<TEntity>(myEntity, myFilterType, param2);
+            return CreateEntityFilter<TEntity>(myEntity, myFilterType, CloneMatchLevel.AnyMatch);
         }
 
         /// <summary>
@@ -2771,8 +2742,7 @@ namespace TorleVio.Framework.LLBLGen
         /// </summary>
         public static PredicateExpression CreateEntityFilter<TEntity>(List<TEntity> myEntities) where TEntity : IEntityCore
         {
-            FilterListType param1 = FilterListType.Blacklist;
-            return CreateEntityFilter<TEntity>(myEntities, param1);
+            return CreateEntityFilter<TEntity>(myEntities, FilterListType.Blacklist);
         }
 
         /// <summary>
@@ -2781,8 +2751,7 @@ namespace TorleVio.Framework.LLBLGen
         /// <param name="myFilterType">Whether to Exclude (Blacklist) or Include (Whitelist) the Entities.</param>
         public static PredicateExpression CreateEntityFilter<TEntity>(List<TEntity> myEntities, FilterListType myFilterType) where TEntity : IEntityCore
         {
-            CloneMatchLevel param2 = CloneMatchLevel.AnyMatch;
-            return CreateEntityFilter<TEntity>(myEntities, myFilterType, param2);
+            return CreateEntityFilter<TEntity>(myEntities, myFilterType, CloneMatchLevel.AnyMatch);
         }
 
         /// <summary>
@@ -2833,9 +2802,9 @@ namespace TorleVio.Framework.LLBLGen
                 switch (myFilterType)
                 {
                     case FilterListType.Blacklist:
-                        if (thisMatch != null) return false; else return true;
+                        return thisMatch == null;
                     case FilterListType.Whitelist:
-                        if (thisMatch != null) return true; else return false;
+                        return thisMatch != null;
                     default:
                         throw new Exception("Invalid Filter List Type");
                 }
